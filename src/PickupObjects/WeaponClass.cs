@@ -1,0 +1,13 @@
+namespace PickupObjects
+{
+    /// <summary>
+    /// Weapon kinds carried by pickups.
+    /// </summary>
+    enum WeaponClass 
+    { 
+        SWORD,
+        AX, 
+        SHIELD
+    }
+
+}
