@@ -1,11 +1,12 @@
 using GarageGames.Torque.Core;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Util;
-using GarageGames.Torque.Platformer;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.PlatformerFramework;
+using GarageGames.Torque.Platform;
+using Microsoft.Xna.Framework.Input;
 
 namespace BelraDor
 {
@@ -15,12 +16,30 @@ namespace BelraDor
     /// </summary>
     public class PlayerController : ActorController, ITickObject
     {
+        private enum MoveId { Left = 0, Jump = 0 }
+
         bool _jumpButton;
         public PlayerController()
         {
             ProcessList.Instance.AddTickCallback(this, this);
             Game.Instance.Players.Add(this);
             _setupInputMap();
+        }
+
+        private void _setupInputMap()
+        {
+            MoveManager moveManager = new MoveManager();
+            ProcessList.Instance.SetMoveManager(this, moveManager);
+            InputMap inputMap = new InputMap();
+            inputMap.MoveManager = moveManager;
+            int pad = InputManager.Instance.FindDevice("gamepad0");
+            int keyboard = InputManager.Instance.FindDevice("keyboard");
+            inputMap.BindMove(pad, (int)GamepadInputCode.LeftThumbX, MoveMapTypes.StickAnalogHorizontal, (int)MoveId.Left);
+            inputMap.BindMove(pad, (int)GamepadInputCode.LeftThumbY, MoveMapTypes.StickAnalogVertical, (int)MoveId.Left);
+            inputMap.BindMove(pad, (int)GamepadInputCode.BUTTON_A, MoveMapTypes.Button, (int)MoveId.Jump);
+            inputMap.BindMove(keyboard, (int)Keys.Left, MoveMapTypes.StickDigitalLeft, (int)MoveId.Left);
+            inputMap.BindMove(keyboard, (int)Keys.Right, MoveMapTypes.StickDigitalRight, (int)MoveId.Left);
+            InputManager.Instance.PushInputMap(inputMap);
         }
 
         #region ITickObject Members

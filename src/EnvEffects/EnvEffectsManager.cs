@@ -11,6 +11,7 @@ using GarageGames.Torque.Sim;
 using Microsoft.Xna.Framework;
 using GarageGames.Torque.T2D;
 using Packages; 
+using Game = BelraDor.Game;
 
 namespace EnvEffects
 {

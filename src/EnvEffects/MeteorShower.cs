@@ -18,6 +18,7 @@ using Packages;
 using BelraDor;
 using BelraDor.Player;
 using BelraDor.GUI;
+using Game = BelraDor.Game;
 
 namespace EnvEffects
 {

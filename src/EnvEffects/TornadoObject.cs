@@ -20,6 +20,7 @@ using PickupObjects;
 using BelraDor;
 using BelraDor.GUI;
 using BelraDor.Player;
+using Game = BelraDor.Game;
 
 namespace EnvEffects
 {

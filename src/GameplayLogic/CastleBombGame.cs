@@ -7,9 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using PickupObjects;
 
-using PlayerObjects;
-using ProjectileObjects;
-
 using StructureObjects;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Util;

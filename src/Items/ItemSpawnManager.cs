@@ -7,8 +7,6 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Util;
-using GarageGames.Torque.Platformer2D;
-using GarageGames.Torque.Platformer;
 using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.PlatformerFramework;
 

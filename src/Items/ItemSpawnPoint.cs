@@ -8,6 +8,8 @@ namespace Items
     using BelraDor;
     using PickupObjects;
     using System;
+    using Packages;
+    using Game = BelraDor.Game;
 
     /// <summary>
     /// Carrier spawn point: holds a hidden bomb, drops it after a random delay, then leaves 2

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.Sim;
 using ArenaPlatform;
+using Game = BelraDor.Game;
 
 namespace Items
 {

@@ -19,6 +19,9 @@ namespace MBConfig
        protected static ushort _clientCount;
        protected static ushort _screensPerClient;
        protected static ushort _guiScreenCount;
+       public const int classBase = 0;
+       public const int classHeavy = 1;
+       public const int classDefender = 2;
 
 
 

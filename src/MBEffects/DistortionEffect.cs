@@ -80,21 +80,10 @@ namespace MBEffects
             shockEffect.Parameters["width"].SetValue((float)alphaFrame * radius);
             shockEffect.Parameters["mag"].SetValue(mag);
 
-            // Effect.Begin must come before the pass is begun so that the parameters set above are
-            // applied to the draw.
-            shockEffect.Begin();
-
-            // SaveState restores the device state after the batch, so the shader pass does not
-            // leave state behind for later drawing.
-            sprite.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-            EffectPass pass = shockEffect.CurrentTechnique.Passes[0];
-            pass.Begin();
-            sprite.Draw(rTarg.GetTexture(), new Rectangle(0, 0, screenWidth, screenHeight),
+            sprite.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, shockEffect);
+            sprite.Draw(rTarg, new Rectangle(0, 0, screenWidth, screenHeight),
                   new Rectangle(0, 0, screenWidth, screenHeight), Color.White);
-            pass.End();
             sprite.End();
-
-            shockEffect.End();
         }
     }
 }

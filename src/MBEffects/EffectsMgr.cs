@@ -35,7 +35,7 @@ namespace MBEffects
             _content = new ContentManager(BelraDor.Game.Instance.Services);
             // PreserveContents keeps the target's pixels after it is unbound, so its texture can
             // still be read for the distortion pass.
-            _renderTarget = new RenderTarget2D(BelraDor.Game.Instance.GraphicsDevice, _screenWidth, _screenHeight, 0, SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
+            _renderTarget = new RenderTarget2D(BelraDor.Game.Instance.GraphicsDevice, _screenWidth, _screenHeight, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
             _sprite = new SpriteBatch(BelraDor.Game.Instance.GraphicsDevice);
             // Content paths are relative to the content root; a missing asset throws at load time.
             _shockEffect = _content.Load<Effect>("data/Effects/shockwave");
@@ -50,10 +50,10 @@ namespace MBEffects
         /// </summary>
         public static void LoadDistortion(float x, float y)
         {
-            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(0, _renderTarget);
-            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(0, null);
+            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(_renderTarget);
+            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(null);
 
-            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(0, _renderTarget);
+            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(_renderTarget);
 
             // The target is cleared to black so nothing left from earlier frames shows through the
             // transparent texture.
@@ -64,12 +64,12 @@ namespace MBEffects
             _sprite.Draw(_texture, new Rectangle(0, 0, _screenWidth, _screenHeight), Color.White);
             _sprite.End();
 
-            // The target must be unbound before its texture is read with GetTexture.
-            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(0, null);
+            // The target must be unbound before it is read as a texture.
+            BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(null);
 
             _sprite.Begin();
             //drawing to be distorted in front
-            _sprite.Draw(_renderTarget.GetTexture(), new Rectangle(0, 0, _screenWidth, _screenHeight),
+            _sprite.Draw(_renderTarget, new Rectangle(0, 0, _screenWidth, _screenHeight),
                   new Rectangle(0, 0, _screenWidth, _screenHeight), Color.White);
             _sprite.End();
 

@@ -2,12 +2,9 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Util;
-using GarageGames.Torque.TGE;
 using GarageGames.Torque.Materials;
-using GarageGames.Torque.Platformer;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using GarageGames.Torque.Particle;
 using BelraDor.Player;
 
 namespace Packages

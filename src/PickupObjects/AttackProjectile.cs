@@ -11,8 +11,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using BelraDor.Player;
 
-using ExplosionObjects;
-
 namespace PickupObjects
 {
     /// <summary>

@@ -10,6 +10,8 @@ namespace PickupObjects
     [TorqueXmlSchemaType]
     public class PickupTriggerComponent : DirectionalTriggerComponent
     {
+        private enum PlayerType { PlayerControlled }
+
         protected override void _onEnter(T2DSceneObject ourObject, T2DSceneObject theirObject, T2DCollisionInfo info)
         {
             base._onEnter(ourObject, theirObject, info);

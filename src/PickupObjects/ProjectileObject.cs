@@ -10,7 +10,6 @@ using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using BelraDor.Player;
-using ExplosionObjects;
 
 
 

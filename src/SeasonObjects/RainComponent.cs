@@ -12,19 +12,12 @@ namespace SeasonObjects
 
     using GarageGames.Torque.MathUtil;
     using GarageGames.Torque.Sim;
-    using GarageGames.Torque.ET;
-    using GarageGames.Torque.PlatformerTools;
-    using GarageGames.Torque.PlatformerET;
     using GarageGames.Torque.Materials;
     using GarageGames.Torque.GFX;
     using GarageGames.Torque.XNA;
     using GarageGames.Torque.SceneGraph;
     using GarageGames.Torque.Util;
     using GarageGames.Torque.T2D;
-    using GarageGames.T2D.Pathfinding;
-    using GarageGames.T2D.Photogenics;
-    using GarageGames.T2D.RectanglePacker;
-    using GarageGames.T2D.Timeline;
 
     using Microsoft.Xna.Framework.Audio;
 

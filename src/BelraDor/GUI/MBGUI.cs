@@ -107,11 +107,11 @@ namespace BelraDor.GUI
             switch (MBConfig.ConfigGame.GUIScreenCount)
             {
                 case 2:
-                    _redWinsImage.Bitmap = "data\\images\\GUI\\tempBlueWins.png";
+                    _redWinsImage.Bitmap = "data\\images\\GUI\\tempRedWins.png";
                     _blueWinsImage.Bitmap = "data\\images\\GUI\\tempBlueWins.png";
                     break;
                 case 4:
-                    _redWinsImage.Bitmap = "data\\images\\GUI\\tempBlueWins.png";
+                    _redWinsImage.Bitmap = "data\\images\\GUI\\tempRedWins.png";
                     _blueWinsImage.Bitmap = "data\\images\\GUI\\tempBlueWins.png";
                     break;
                 default:

@@ -4,6 +4,7 @@ using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Util;
 using GarageGames.Torque.GUI;
+using GarageGames.Torque.Platform;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -4,7 +4,9 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.GUI;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.Sim;
+using GarageGames.Torque.Platform;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 
 namespace BelraDor.GUI
 {
@@ -74,14 +76,14 @@ namespace BelraDor.GUI
 
                 int padDevice = InputManager.Instance.FindDevice("gamepad" + i.ToString());
 
-                InputMap.BindCommand(padDevice, (int)Ggpadbuttons.Button_A, null, Game.Instance.LoadLevel);
-                InputMap.BindCommand(padDevice, (int)Ggpadbuttons.Button_B, null, Game.Instance.Back);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_A, null, Game.Instance.LoadLevel);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_B, null, Game.Instance.Back);
             }
 
             int keyboardDevice = InputManager.Instance.FindDevice("keyboard");
 
-            InputMap.BindCommand(keyboardDevice, (int)GGKeys.Key_A, null, Game.Instance.LoadLevel);
-            InputMap.BindCommand(keyboardDevice, (int)GGKeys.Key_B, null, Game.Instance.Back);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.A, null, Game.Instance.LoadLevel);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.B, null, Game.Instance.Back);
         }
 
         public void OnObjectivesScreenWake(GUIControl mainGUI)

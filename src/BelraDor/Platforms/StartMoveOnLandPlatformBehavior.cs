@@ -1,5 +1,6 @@
 using GarageGames.Torque.Core;
 using GarageGames.Torque.PlatformerFramework;
+using BelraDor.Player;
 
 namespace BelraDor.Platforms
 {
@@ -58,6 +59,23 @@ namespace BelraDor.Platforms
         public override void ActorLanded(ActorComponent actor)
         {
             base.ActorLanded(actor);
+        }
+    }
+
+    [TorqueXmlSchemaType]
+    public class TrampolinePlatformBehavior : PlatformBehavior
+    {
+        public float BounceMagnitude;
+        public float JumpBounceMagnitude;
+
+        public override void ActorLanded(ActorComponent actor)
+        {
+            base.ActorLanded(actor);
+
+            MBBasePlayer player = actor as MBBasePlayer;
+
+            if (player != null)
+                player.Bounce(this);
         }
     }
 }

@@ -1,4 +1,4 @@
-using BelraDor.ArenaPlatform;
+using ArenaPlatform;
 using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Core;
@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 namespace BelraDor.Player
 {

@@ -4,6 +4,7 @@ using GarageGames.Torque.GUI;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
+using GarageGames.Torque.Platform;
 
 // Math
 using Microsoft.Xna.Framework;

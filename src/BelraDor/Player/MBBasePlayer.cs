@@ -12,7 +12,6 @@ using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.Platform;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.Materials;
-using GarageGames.Torque.Serialization;
 using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;

@@ -29,7 +29,7 @@ namespace BelraDor.Player
         /// </summary>
         public static void SetAttributes(MBBasePlayer curPlayer)
         {
-            curPlayer.PlayerType = (int)MBPlayerTypes.Heavy;
+            curPlayer.PlayerType = (int)ClassType._HEAVY;
             curPlayer.IsAttacking = false;
             curPlayer.AllowGlide = false;
             curPlayer.CanAttack = false;
