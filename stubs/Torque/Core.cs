@@ -123,7 +123,11 @@ namespace GarageGames.Torque.Core
         }
     }
 
-    public class TorqueFolder : TorqueObject { }
+    public class TorqueFolder : TorqueObject
+    {
+        /// <summary>The objects placed in this folder.</summary>
+        internal readonly List<TorqueObject> Children = new List<TorqueObject>();
+    }
 
     public class TorqueComponent : TorqueBase
     {

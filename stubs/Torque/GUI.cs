@@ -41,8 +41,20 @@ namespace GarageGames.Torque.GUI
     public class GUIControl : TorqueFolder
     {
         private readonly InputMap _inputMap = new InputMap();
+        private TorqueFolder _folder;
 
-        public TorqueFolder Folder { get; set; }
+        public TorqueFolder Folder
+        {
+            get { return _folder; }
+            set
+            {
+                if (_folder != null)
+                    _folder.Children.Remove(this);
+                _folder = value;
+                if (_folder != null)
+                    _folder.Children.Add(this);
+            }
+        }
         public bool Visible { get; set; } = true;
         public GUIStyle Style { get; set; }
         public Vector2 Size { get; set; }

@@ -106,6 +106,12 @@ namespace GarageGames.Torque.XNA
             base.Update(gameTime);
         }
 
+        /// <summary>Runs one frame of the game loop's Update with the given length.</summary>
+        internal void Step(float seconds)
+        {
+            Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
+        }
+
         /// <summary>Runs the ticks that fit in the scaled time, then advances the GUI.</summary>
         internal void Advance(float seconds)
         {

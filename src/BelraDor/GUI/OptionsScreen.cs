@@ -83,6 +83,55 @@ namespace BelraDor.GUI
         private GUIBitmap m_PlayerOverview_P2;
         #endregion
 
+        public OptionsScreen()
+        {
+            mainStyle = new GUIBitmapStyle();
+            mainStyle.HasBorder = false;
+            mainStyle.SizeToBitmap = false;
+            mainStyle.PreserveAspectRatio = true;
+
+            Name = "OptionsScreen";
+            Style = mainStyle;
+
+            width = Game.Instance.GraphicsDeviceManager.PreferredBackBufferWidth;
+            height = Game.Instance.GraphicsDeviceManager.PreferredBackBufferHeight;
+            Size = new Vector2(width, height);
+
+            numMenuSelections = 4;
+            numPlayers = 2;
+            numP1Sel = 4;
+            numP2Sel = 5;
+            currentP1Sel = 0;
+            currentP2Sel = 4;
+            lastSettings = new bool[1];
+
+            OnGUIWake = OnOptionsScreenWake;
+            _setupImages();
+            LoadMenuState();
+
+            // Every pad is bound, since Select and OpenMarketplace read the device that pressed.
+            for (int i = 0; i < InputManager.Instance.GetNumDevices(); i++)
+            {
+                int padDevice = InputManager.Instance.FindDevice("gamepad" + i);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.UP, null, ChooseUp);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.DOWN, null, ChooseDown);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.LEFT, null, ChooseLeft);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.RIGHT, null, ChooseRight);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_A, null, Select);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_B, null, SelectB);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_X, null, OpenMarketplace);
+            }
+
+            int keyboardDevice = InputManager.Instance.FindDevice("keyboard");
+            InputMap.BindCommand(keyboardDevice, (int)Keys.Up, null, ChooseUp);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.Down, null, ChooseDown);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.Left, null, ChooseLeft);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.Right, null, ChooseRight);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.A, null, Select);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.B, null, SelectB);
+            InputMap.BindCommand(keyboardDevice, (int)Keys.X, null, OpenMarketplace);
+        }
+
         public void OnOptionsScreenWake(GUIControl mainGUI)
         {
             // Forces a full collection when the screen wakes, presumably so leftover level garbage
