@@ -321,6 +321,7 @@ namespace BelraDor
             StructureObjects.CastleTowerMgr.RedCastle.Clear();
             UnloadLevel();
             SceneLoader.Load("data\\levels\\Empty_new.txscene");
+            _curMode.GameOver = true;
             _curMode = null;
             seasonMgr = null;
             respawnMgr = null;
@@ -332,6 +333,7 @@ namespace BelraDor
         public void SetGameMode(int GameMode)
         {
             _selectedGameMode = GameMode;
+            _gameMode = new string[] { "Castle Bomb", "Invasion", "Deathmatch", "CTF" }[GameMode];
         }
         public void PauseGame()
         {

@@ -36,8 +36,8 @@ namespace GarageGames.Torque.Util
         /// <summary>A random float in [min, max).</summary>
         public static float GetFastRandomFloat(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
 
-        /// <summary>A random int in [min, max].</summary>
-        public static int GetFastRandomInt(int min, int max) { return _random.Next(min, max + 1); }
+        /// <summary>A random int in [min, max).</summary>
+        public static int GetFastRandomInt(int min, int max) { return _random.Next(min, max); }
     }
 }
 

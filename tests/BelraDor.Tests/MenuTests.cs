@@ -33,6 +33,7 @@ namespace BelraDor.Tests
         public void PlayerSelectionCyclesFightersAndSkipsTheOtherSlot()
         {
             GUI.OptionsScreen menu = TestGame.Menu();
+            TestGame.Instance.Player2PadID = -1;
             Guide.IsTrialMode = false;
             try
             {

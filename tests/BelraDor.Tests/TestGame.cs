@@ -32,6 +32,9 @@ namespace BelraDor.Tests
             }
         }
 
+        /// <summary>The scene paths loaded since the last Scene call.</summary>
+        public static readonly List<string> ScenePaths = new List<string>();
+
         /// <summary>Puts these objects, and an arena camera, in the level scenes LoadLevel loads.</summary>
         public static void Scene(params TorqueObject[] objects)
         {
@@ -40,7 +43,8 @@ namespace BelraDor.Tests
             camera.Extent = new Vector2(800, 450);
             List<TorqueObject> scene = new List<TorqueObject> { camera };
             scene.AddRange(objects);
-            SceneLoader.SceneObjects = path => path.Contains("CastleBomb") ? scene : null;
+            ScenePaths.Clear();
+            SceneLoader.SceneObjects = path => { ScenePaths.Add(path); return path.Contains("CastleBomb") ? scene : null; };
         }
 
         /// <summary>Runs frames of 1/60 s for the given time.</summary>

@@ -308,10 +308,11 @@ namespace BelraDor.GUI
                         m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Players_P1.png";
                         SetVisiblePlayerSelection();
                         break;
-                    // Controls and objective have no action; they only show their highlighted
-                    // artwork.
+                    // Controls has no action; it only shows its highlighted artwork.
                     case 1:
+                        break;
                     case 2:
+                        Game.Instance.LoadObjectives();
                         break;
                 }                
             }
