@@ -227,6 +227,7 @@ namespace GarageGames.Torque.PlatformerFramework
             CurrentState = FSM.Instance.GetState(this, "inAir");
             _createAnimationManager();
             _animationManager._init();
+            _actor.Collision.OnCollision += OnCollision;
             ProcessList.Instance.AddTickCallback(owner, new Ticker(this));
             return true;
         }

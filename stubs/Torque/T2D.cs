@@ -127,6 +127,28 @@ namespace GarageGames.Torque.T2D
                     list.Add(obj);
         }
 
+        /// <summary>
+        /// The engine's part: this object touched another across a contact whose normal points
+        /// from the other object toward this one. Runs the collision callbacks, then the resolve
+        /// each of them chose.
+        /// </summary>
+        internal void Collide(T2DSceneObject theirObject, Vector2 normal)
+        {
+            if (_collision.OnCollision == null || !CollisionsEnabled)
+                return;
+            T2DCollisionInfo info = new T2DCollisionInfo();
+            info.Normal = normal;
+            info.Position = theirObject.Position;
+            foreach (T2DOnCollisionDelegate onCollision in _collision.OnCollision.GetInvocationList())
+            {
+                T2DResolveCollisionDelegate resolve = null;
+                T2DCollisionMaterial material = null;
+                onCollision(this, theirObject, info, ref resolve, ref material);
+                if (resolve != null)
+                    resolve(this, theirObject, ref info, material, false);
+            }
+        }
+
         /// <summary>Follows the mount; the offset is scaled by the mount's half size.</summary>
         internal void UpdateMount()
         {

@@ -59,6 +59,22 @@ namespace BelraDor.Tests
             return objects;
         }
 
+        /// <summary>A floor platform under x, as a scene's ground.</summary>
+        public static T2DSceneObject Floor(float x, float y)
+        {
+            T2DSceneObject floor = new T2DSceneObject();
+            floor.Position = new Vector2(x, y);
+            floor.Size = new Vector2(400, 10);
+            floor.Components.Add(new FloorPlatform());
+            return floor;
+        }
+
+        /// <summary>The engine's part: the actor lands on the platform below it.</summary>
+        public static void Land(T2DSceneObject actor, T2DSceneObject platform)
+        {
+            actor.Collide(platform, new Vector2(0, -1));
+        }
+
         /// <summary>A scene with the support objects and four fighters, two red and two blue.</summary>
         public static List<TorqueObject> Match(out T2DAnimatedSprite[] players)
         {

@@ -33,6 +33,11 @@ namespace BelraDor.Tests
             Assert.Equal(10, P(players[0]).Health);
             Assert.Equal(7, P(players[1]).Health);
             TestGame.Run(0.2f);
+            Assert.True(players[0].Position.Y > 0);
+            T2DSceneObject floor = Fixtures.Floor(0, 20);
+            TorqueObjectDatabase.Instance.Register(floor);
+            Fixtures.Land(players[0], floor);
+            Assert.True(P(players[0]).OnGround);
             TestGame.Menu();
         }
     }
