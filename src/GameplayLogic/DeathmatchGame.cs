@@ -78,10 +78,40 @@ namespace GameplayLogic
 
         public virtual void AddPoint(string i_ScoringTeam)
         {
+            switch (i_ScoringTeam)
+            {
+                case "Red":
+                    _redScore++;
+                    break;
+                case "Blue":
+                    _blueScore++;
+                    break;
+                case "Green":
+                    _greenScore++;
+                    break;
+                case "Yellow":
+                    _yellowScore++;
+                    break;
+            }
         }
 
         public virtual void SubtractPoint(String i_BetrayalTeam)
         {
+            switch (i_BetrayalTeam)
+            {
+                case "Red":
+                    _redScore--;
+                    break;
+                case "Blue":
+                    _blueScore--;
+                    break;
+                case "Green":
+                    _greenScore--;
+                    break;
+                case "Yellow":
+                    _yellowScore--;
+                    break;
+            }
         }
 
         protected override void EndGame()

@@ -31,18 +31,18 @@ namespace Packages
 
             if (m_bTimerRunning && m_StopWatch.ElapsedMilliseconds >= m_TimeInterval)
             {
-                // StopTimer removes this timer from MBTimerMgr before the handler runs, so a
-                // handler that calls StartTimer or StopTimer itself sees a consistent state.
+                // StopTimer removes this timer from MBTimerMgr before the handler runs; a
+                // repeating timer stays marked running, so a StopTimer in the handler holds.
                 StopTimer();
                 m_StopWatch.Reset();
-                m_bTimerRunning = false;
+                m_bTimerRunning = m_bRepeat;
 
                 if (m_ElapsedHandler != null)
                     m_ElapsedHandler();
 
                 // Restart comes after the handler, so the next interval is measured from when the
                 // handler returned, not from the previous due time.
-                if (m_bRepeat)
+                if (m_bRepeat && m_bTimerRunning)
                     StartTimer();
 
             }

@@ -68,6 +68,9 @@ namespace GarageGames.Torque.Core
 
         public TorqueObjectType ObjectType;
 
+        /// <summary>A template is registered to be found and cloned; its components stay asleep, and its clones are no templates.</summary>
+        public bool IsTemplate;
+
         /// <summary>Set true to unregister the object at the end of the tick.</summary>
         public bool MarkForDelete
         {
@@ -110,6 +113,8 @@ namespace GarageGames.Torque.Core
         {
             IsRegistered = true;
             _markForDelete = false;
+            if (IsTemplate)
+                return true;
             foreach (TorqueComponent c in _components._list.ToArray())
                 c._Register(this);
             return true;
@@ -117,6 +122,11 @@ namespace GarageGames.Torque.Core
 
         internal virtual void _OnUnregister()
         {
+            if (IsTemplate)
+            {
+                IsRegistered = false;
+                return;
+            }
             foreach (TorqueComponent c in _components._list.ToArray())
                 c._Unregister();
             IsRegistered = false;

@@ -526,6 +526,12 @@ namespace GarageGames.Torque.PlatformerFramework
     public class LadderComponent : TorqueComponent
     {
         public bool Enabled;
+
+        protected override bool _OnRegister(TorqueObject owner)
+        {
+            owner.SetObjectType(PlatformerData.LadderObjectType, true);
+            return base._OnRegister(owner);
+        }
     }
 
     /// <summary>Told when an actor lands on its platform.</summary>
