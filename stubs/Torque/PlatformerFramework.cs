@@ -187,6 +187,11 @@ namespace GarageGames.Torque.PlatformerFramework
         {
             if (info.Normal.Y >= 0.0f)
             {
+                // Other contacts pass through a one-way platform; a solid one stops the actor, and a jump from below.
+                if (theirObject.Components.FindComponent<OneWayPlatformComponent>() != null)
+                    return;
+                if (info.Normal.Y > 0.0f && _actor.Physics.VelocityY < 0.0f)
+                    _actor.Physics.VelocityY = 0.0f;
                 _actor.Physics.VelocityX = 0.0f;
                 return;
             }
@@ -319,6 +324,9 @@ namespace GarageGames.Torque.PlatformerFramework
         {
             public override void UpdatePhysics(ActorComponent actor, float elapsed)
             {
+                // A jump pressed in the air marks the actor jumping.
+                if (actor._jump)
+                    actor._Jumping = true;
                 actor._jump = false;
                 actor._jumpDown = false;
                 actor._actor.Physics.VelocityX = actor._moveSpeed.X + actor._inheritedVelocity.X;

@@ -19,7 +19,7 @@ namespace BelraDor.Tests
         private const string BlueWins = "data\\images\\GUI\\tempBlueWins.png";
 
         /// <summary>The running timers, as MBTimerMgr.Update polls them.</summary>
-        private class Timers : MBTimerMgr
+        internal class Timers : MBTimerMgr
         {
             public static List<MBTimer> All { get { return m_TimerList; } }
         }
@@ -30,14 +30,15 @@ namespace BelraDor.Tests
             return Timers.All.Single(t => t.ElapsedHandler != null && t.ElapsedHandler.Target == owner && t.TimeInterval == interval);
         }
 
-        /// <summary>Lets a timer come due now and runs a frame, so MBTimerMgr fires it; its interval is kept.</summary>
+        /// <summary>Lets a timer come due now and polls it as MBTimerMgr does, keeping its interval; then runs a frame.</summary>
         internal static void Fire(MBTimer timer)
         {
             long interval = timer.TimeInterval;
             timer.TimeInterval = 1;
             Thread.Sleep(2);
-            TestGame.Run(1.0f / 60.0f);
+            timer.CheckElapsed();
             timer.TimeInterval = interval;
+            TestGame.Run(1.0f / 60.0f);
         }
 
         private static TorqueFolder Overlay { get { return (TorqueFolder)GUI.MBGUI.Instance.GUI; } }

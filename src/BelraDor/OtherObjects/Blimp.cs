@@ -228,8 +228,8 @@ namespace BelraDor.OtherObjects
         {
             pos.X += _xAdjustMrq;
             pos.Y += _yAdjustMrq;
-            T2DSceneCamera cam = CameraMgr.GetCamera(1);
-            // The text is hidden whenever the blimp's anchor point is outside camera 1's
+            T2DSceneCamera cam = CameraMgr.GetCamera(0);
+            // The text is hidden whenever the blimp's anchor point is outside the first camera's
             // horizontal view.
             if (pos.X >= cam.SceneMin.X && pos.X <= cam.SceneMax.X)
             {
