@@ -75,6 +75,10 @@ namespace GarageGames.Torque.Platform
             if (device < 0)
                 return;
             _bindings[_key(device, objectId)] = new Binding { IsMove = true, MoveType = moveType, Index = index };
+            if (MoveManager != null && moveType == MoveMapTypes.Button)
+                MoveManager.Move.Button(index);
+            else if (MoveManager != null)
+                MoveManager.Move.Stick(index);
         }
 
         public InputMap CloneInputMap()

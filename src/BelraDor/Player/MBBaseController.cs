@@ -340,11 +340,13 @@ namespace BelraDor.Player
                 _jumpDown();
 
               _jumpButton = true;
+              _jumpButtonPressed(true);
             }
           }
           else if (_jumpButton)
           {
             _jumpButton = false;
+            _jumpButtonPressed(false);
           }
 
           // Handle Attack

@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using BelraDor.Player;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.T2D;
+using Microsoft.Xna.Framework;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace BelraDor.Tests
+{
+    public class PlayerCombatTests
+    {
+        private static MBBasePlayer P(T2DSceneObject sprite) { return Fight.P(sprite); }
+
+        [Fact]
+        public void SwingsChainWithinComboTimeHitTheOtherTeamInReachAndClash()
+        {
+            List<TorqueObject> scene = Fixtures.Match(out T2DAnimatedSprite[] players);
+            players[2].Position = new Vector2(-90, 0);
+            foreach (T2DAnimationData attack in scene.OfType<T2DAnimationData>().Where(a => a.Name.EndsWith("_ATK")))
+                attack.AnimationDuration = 0.2f;
+            Fight.Start(scene, 2);
+            MBBasePlayer me = P(players[0]), them = P(players[2]);
+            try
+            {
+                Fight.Hold(0, Fight.X);
+                Fight.Hold(1, Fight.X);
+                Fight.Tick(3);
+                Fight.Release(0, Fight.X);
+                Fight.Release(1, Fight.X);
+                Assert.Equal(("clash", "clash"), (Fight.State(players[0]), Fight.State(players[2])));
+                Assert.Equal(10f, them.Health);
+                Fight.Tick(40);
+
+                int[] gaps = { 0, 16, 30, 16, 16, 16, 16 };
+                List<int> combos = new List<int>();
+                foreach (int gap in gaps)
+                {
+                    Fight.Tick(gap);
+                    Fight.Tap(0, Fight.X);
+                    combos.Add(me.ComboCount);
+                    if (combos.Count == 1)
+                    {
+                        Fight.Tick(2);
+                        Assert.Equal(8f, them.Health);
+                        Assert.Equal("damage", Fight.State(players[2]));
+                        Assert.True(players[2].Physics.VelocityX > 0 && players[2].Physics.VelocityY < 0);
+                    }
+                }
+                Assert.Equal(new[] { 1, 2, 1, 2, 3, 4, 1 }, combos);
+                Assert.Equal(8f, them.Health);
+            }
+            finally
+            {
+                Fight.End();
+            }
+        }
+
+        /// <summary>Player one, player two (pad 1) at its left, and a held computer teammate of player one.</summary>
+        private static List<TorqueObject> Duel(out T2DAnimatedSprite[] players, float x)
+        {
+            List<TorqueObject> scene = Fight.Reaper();
+            scene.AddRange(Fixtures.Match(out players));
+            players[0].Position = new Vector2(x, 0);
+            players[1].Position = new Vector2(-100, 0);
+            players[2].Position = new Vector2(-110, 0);
+            players[3].Position = new Vector2(300, 0);
+            foreach (T2DAnimatedSprite p in players)
+                P(p).ReaperName = "Reaper";
+            return scene;
+        }
+
+        [Fact]
+        public void AHitKnocksBackDropsTheLoadAndLocksTheFighterUntilTheDamageEnds()
+        {
+            List<TorqueObject> scene = Duel(out T2DAnimatedSprite[] players, -100);
+            T2DAnimatedSprite bomb = Fight.Bomb(-100);
+            scene.Add(bomb);
+            Fight.Start(scene, 2);
+            Fight.HoldComputers();
+            MBBasePlayer me = P(players[0]);
+            try
+            {
+                Fight.Hold(0, Fight.B);
+                Fight.Tick();
+                Fight.Enter(bomb, players[0]);
+                Fight.Release(0, Fight.B);
+                Assert.True(me.HoldingObject);
+                Fight.Tap(1, Fight.X);
+                Fight.Tick(2);
+                Assert.Equal(8f, me.Health);
+                Assert.False(me.HoldingObject || bomb.IsMounted);
+                Assert.True(me.MyController.MovementLock);
+                Fight.Tick();
+                Assert.True(players[0].Physics.VelocityX > 0 && players[0].Physics.VelocityY < 0);
+                Fight.Land(players[0]);
+                Fight.Tick(30);
+                Assert.True(me.MyController.MovementLock);
+                Fight.Tick(10);
+                Assert.False(me.MyController.MovementLock);
+            }
+            finally
+            {
+                Fight.End();
+            }
+        }
+
+        [Fact]
+        public void AtZeroHealthAFighterDropsItsWeaponAndAfterASecondIsWarpedOrCarriedHome()
+        {
+            List<TorqueObject> scene = Duel(out T2DAnimatedSprite[] players, -20);
+            T2DAnimatedSprite axe = Fight.Weapon(1, -20);
+            scene.Add(axe);
+            Fight.Start(scene, 2);
+            Fight.HoldComputers();
+            MBBasePlayer me = P(players[0]), mate = P(players[1]);
+            T2DSceneObject reaper = TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("Reaper");
+            try
+            {
+                Fight.Hold(0, Fight.Y);
+                Fight.Tick();
+                Fight.Enter(axe, players[0]);
+                Fight.Release(0, Fight.Y);
+                Assert.Equal(1, me.PlayerType);
+                mate.Health = 2;
+                Fight.Tap(1, Fight.X);
+                Fight.Tick(30);
+                Assert.False(mate.Alive);
+                Fight.Stick(0, -1, 0);
+                while (players[0].Position.X > -100)
+                    Fight.Tick();
+                Fight.Stick(0, 0, 0);
+                me.Health = 2;
+                Fight.Tick(10);
+                Fight.Tap(1, Fight.X);
+                Fight.Tick(3);
+                Assert.False(me.Alive);
+                Assert.Equal(0, me.PlayerType);
+                Assert.False(axe.IsMounted);
+
+                Thread.Sleep(1000);
+                TestGame.Run(0.05f);
+                Assert.True(mate.Alive);
+                Assert.Equal(-100f, players[1].Position.X);
+                Assert.False(me.Alive);
+                Assert.True(TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("ReaperHead").Visible);
+                Fight.Tick(60);
+                Assert.True(me.Alive);
+                Assert.Equal(-20f, players[0].Position.X);
+                Assert.NotEqual(new Vector2(-20, 0), reaper.Position);
+            }
+            finally
+            {
+                Fight.End();
+            }
+        }
+    }
+}
