@@ -156,5 +156,161 @@ namespace BelraDor.Tests
                 Fight.End();
             }
         }
+
+        [Fact]
+        public void WeaponsChangeTheClassAndEachClassHasItsSpecial()
+        {
+            List<TorqueObject> scene = Duel(out T2DAnimatedSprite[] players, -100);
+            players[2].Position = new Vector2(-88, 0);
+            T2DAnimatedSprite bomb = Fight.Bomb(-100), loose = Fight.Bomb(-95), axe = Fight.Weapon(1, 0), shield = Fight.Weapon(2, 0);
+            scene.AddRange(new[] { bomb, loose, axe, shield });
+            Fight.Start(scene, 2);
+            Fight.HoldComputers();
+            MBBasePlayer me = P(players[0]);
+            try
+            {
+                Fight.Hold(0, Fight.B);
+                Fight.Tick();
+                Fight.Enter(bomb, players[0]);
+                Fight.Release(0, Fight.B);
+                Fight.Stick(0, 0.5f, 0);
+                Fight.Tick(3);
+                Assert.True(me.HoldingObject && bomb.IsMounted);
+                Fight.Tap(0, Fight.B);
+                Fight.Stick(0, 0, 0);
+                Assert.False(me.HoldingObject || bomb.IsMounted);
+                Assert.True(bomb.Physics.VelocityX > 0 && bomb.Physics.VelocityY < 0);
+
+                Fight.Hold(0, Fight.Y);
+                Fight.Tick();
+                Fight.Enter(axe, players[0]);
+                Fight.Release(0, Fight.Y);
+                Assert.Equal((1, 4f, 52f, 90f), (me.PlayerType, me.Strength, me.MaxMoveSpeed, me.JumpForce));
+                Assert.Equal("RED_KNI_HVY_IDL", me.IdleAnim.Name);
+                Assert.Equal("transform", Fight.State(players[0]));
+                Assert.True(me.MyController.MovementLock);
+                Fight.Tick(30);
+                Fight.Hold(0, Fight.B);
+                Fight.Tick();
+                Fight.Release(0, Fight.B);
+                Assert.True(players[2].Physics.VelocityX > 0 && players[2].Physics.VelocityY < 0);
+                Assert.Equal("damage", Fight.State(players[2]));
+                Assert.True(loose.Physics.VelocityX > 0 && loose.Physics.VelocityY < 0);
+                Assert.Equal(0f, players[1].Physics.VelocityX);
+                Fight.Tick();
+
+                Fight.Tap(0, Fight.Y);
+                Assert.Equal(0, me.PlayerType);
+                Assert.True(!axe.IsMounted && axe.Visible);
+                Fight.Tick(30);
+
+                Fight.Hold(0, Fight.Y);
+                Fight.Tick();
+                Fight.Enter(shield, players[0]);
+                Fight.Release(0, Fight.Y);
+                Fight.Tick(30);
+                T2DSceneObject head = me.HeadShield.SceneObject;
+                Assert.True(me.PlayerType == 2 && head.Visible && me.ShieldInFront);
+                Fixtures.Land(players[2], head);
+                Assert.False(P(players[2]).OnGround);
+                Fight.Tap(0, Fight.B);
+                Assert.False(me.ShieldInFront);
+                Assert.True(me.HeadShield.PlatformEnabled);
+                Fixtures.Land(players[2], head);
+                Assert.True(P(players[2]).OnGround);
+                Fight.Tick(10);
+                Fight.Tap(0, Fight.B);
+                Assert.True(me.ShieldInFront);
+                Assert.False(me.HeadShield.PlatformEnabled);
+            }
+            finally
+            {
+                Fight.End();
+            }
+        }
+
+        [Fact]
+        public void ADefenderWithItsShieldRaisedGlidesOnAKnockWhileJumpIsHeld()
+        {
+            List<TorqueObject> scene = Duel(out T2DAnimatedSprite[] players, -100);
+            T2DAnimatedSprite shield = Fight.Weapon(2, 0);
+            scene.Add(shield);
+            Fight.Start(scene, 2);
+            Fight.HoldComputers();
+            MBBasePlayer me = P(players[0]);
+            try
+            {
+                Fight.Hold(0, Fight.Y);
+                Fight.Tick();
+                Fight.Enter(shield, players[0]);
+                Fight.Release(0, Fight.Y);
+                Fight.Tick(30);
+                Fight.Tap(0, Fight.B);
+                Fight.Tick(10);
+                Assert.False(me.ShieldInFront);
+
+                Fight.Hold(0, Fight.A);
+                Fight.Hold(1, Fight.X);
+                Fight.Tick(4);
+                Fight.Release(1, Fight.X);
+                Assert.Equal("damage", Fight.State(players[0]));
+                Assert.True(me.MoveSpeed.X > 90);
+            }
+            finally
+            {
+                Fight.Release(0, Fight.A);
+                Fight.End();
+            }
+        }
+
+        [Fact]
+        public void AMeteorHitsATornadoThrowsAndABlastInRangeKnocksBack()
+        {
+            List<TorqueObject> scene = Fixtures.Match(out T2DAnimatedSprite[] players);
+            players[1].Position = new Vector2(-70, 0);
+            players[2].Position = new Vector2(100, 0);
+            players[3].Position = new Vector2(300, 0);
+            Fight.Start(scene, 2);
+            try
+            {
+                // The meteor's component is private to MeteorShower: the test calls what its contact calls.
+                P(players[3]).ObjectHitPlayer(5, true);
+                Assert.Equal(2f, P(players[3]).Health);
+                Assert.Equal(new Vector2(-10, -25), players[3].Physics.Velocity);
+
+                T2DAnimatedSprite tornado = new T2DAnimatedSprite();
+                tornado.AnimationData = Fixtures.Anim("tornado");
+                tornado.Components.Add(new EnvEffects.TornadoObject());
+                TorqueObjectDatabase.Instance.Register(tornado);
+                Fight.Tick(7);
+                tornado.Position = players[2].Position + new Vector2(20, 0);
+                Fight.Tick();
+                tornado.MarkForDelete = true;
+                Assert.Equal("damage", Fight.State(players[2]));
+                Fight.Tick();
+                Assert.True(players[2].Physics.VelocityX < 0 && players[2].Physics.VelocityY < 0);
+
+                T2DAnimatedSprite bomb = Fight.Bomb(-100);
+                TorqueObjectDatabase.Instance.Register(bomb);
+                Fight.Hold(0, Fight.B);
+                Fight.Tick();
+                Fight.Enter(bomb, players[0]);
+                Fight.Release(0, Fight.B);
+                Fight.Tick();
+                Fight.Tap(0, Fight.B);
+                Fight.Land(bomb);
+                Fight.Tick();
+                Assert.True(bomb.Components.FindComponent<PickupObjects.PickupObject>().IsExploding);
+                Fight.Tick();
+                Assert.Equal((7f, 4f), (P(players[0]).Health, P(players[1]).Health));
+                Assert.Equal("damage", Fight.State(players[1]));
+                Fight.Tick();
+                Assert.True(players[1].Physics.VelocityX > 0 && players[1].Physics.VelocityY < 0);
+            }
+            finally
+            {
+                Fight.End();
+            }
+        }
     }
 }
