@@ -123,7 +123,8 @@ namespace GarageGames.Torque.Platform
 
     /// <summary>
     /// Devices gamepad0..gamepad3 are 0..3 and the keyboard is 4. Input goes to the canvas content
-    /// control's map, then to the maps pushed here.
+    /// control's map, then down the stack of maps pushed here: the last pushed map that binds the
+    /// event takes it.
     /// </summary>
     public class InputManager
     {
@@ -174,8 +175,10 @@ namespace GarageGames.Torque.Platform
                 splash._skip();
             else if (content != null)
                 content.InputMap._process(device, objectId, value);
-            foreach (InputMap map in _maps.ToArray())
-                map._process(device, objectId, value);
+            InputMap[] maps = _maps.ToArray();
+            for (int i = maps.Length - 1; i >= 0; i--)
+                if (maps[i]._process(device, objectId, value))
+                    break;
         }
 
         /// <summary>Turns the changes in MonoGame's keyboard and pad states into events.</summary>

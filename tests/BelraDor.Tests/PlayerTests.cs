@@ -241,5 +241,117 @@ namespace BelraDor.Tests
                 Fight.End();
             }
         }
+
+        /// <summary>
+        /// A human pad's controller as the test sees it: whether it rumbles, and a pad that had been
+        /// plugged in (this machine has none, so from then on it reads as pulled out).
+        /// </summary>
+        private class Pad : MBBaseController
+        {
+            public Pad(int pad) { Initialize(pad); }
+
+            public bool Rumbling { get { return _isVibrating; } }
+
+            public void WasConnected() { _bConnected = true; }
+        }
+
+        private static List<string> Banners() { return TestGame.VisibleArt((TorqueFolder)GUI.MBGUI.Instance.GUI); }
+
+        [Fact]
+        public void RumbleLastsItsTicksAndAPulledPadPausesWithItsBannerUntilAOrB()
+        {
+            Game game = Fight.Start(Fixtures.Match(out T2DAnimatedSprite[] players));
+            try
+            {
+                Pad pad = new Pad(0);
+                pad.SetVibrate(1, 3);
+                Fight.Tick(2);
+                Assert.True(pad.Rumbling);
+                Fight.Tick();
+                Assert.False(pad.Rumbling);
+                pad.SetVibrate(1, 100);
+                game.ReloadLevel();
+                Assert.False(pad.Rumbling);
+
+                Pad pulled = new Pad(0);
+                pulled.WasConnected();
+                Fight.Tick();
+                Assert.True(game._paused);
+                Assert.Equal(new[] { "data\\images\\GUI\\Player1Pause.png" }, Banners());
+                GameplayLogic.BaseGame mode = game.CurrentMode;
+                TestGame.Press(0, Fight.A);
+                Assert.NotSame(mode, game.CurrentMode);
+                Assert.False(game._paused);
+                Assert.Empty(Banners());
+
+                pulled = new Pad(1);
+                pulled.WasConnected();
+                Fight.Tick();
+                Assert.Equal(new[] { "data\\images\\GUI\\Player2Pause.png" }, Banners());
+                TestGame.Press(1, Fight.B);
+                Assert.False(game._paused || game.IsGameActive());
+                Assert.Same(game.OptionsScreen, GUICanvas.Instance.ContentControl);
+            }
+            finally
+            {
+                Fight.End();
+            }
+        }
+
+        /// <summary>Reads the settings with the level loop on or off, as a settings file saying so would give.</summary>
+        private static void LevelLoop(bool on)
+        {
+            string original = System.IO.File.ReadAllText("MBSettings.xml");
+            System.IO.File.WriteAllText("MBSettings.xml", original.Replace("<EnableLevelLoop>True<", "<EnableLevelLoop>" + on + "<"));
+            try
+            {
+                MBConfig.ConfigGame.GetXmlValues();
+            }
+            finally
+            {
+                System.IO.File.WriteAllText("MBSettings.xml", original);
+            }
+        }
+
+        [Fact]
+        public void PastTheEdgeAFighterWrapsOrIsHeldBelowTheFloorItComesBackAndTheCameraSteps()
+        {
+            List<TorqueObject> scene = Fixtures.Match(out T2DAnimatedSprite[] players);
+            players[0].Position = new Vector2(390, 0);
+            Game game = Fight.Start(scene);
+            T2DSceneCamera camera = Assert.Single(Views(game)).Camera;
+            T2DAnimatedSprite me = players[0];
+            try
+            {
+                Fight.Tick();
+                Assert.Equal(300f, camera.Position.X);
+                Fight.Stick(0, 1, 0);
+                for (int i = 0; i < 30 && me.Position.X > 0; i++)
+                    Fight.Tick();
+                Assert.InRange(me.Position.X, -400, -395);
+                Assert.Equal(-300f, camera.Position.X);
+
+                LevelLoop(false);
+                Fight.Stick(0, -1, 0);
+                Fight.Tick(5);
+                Assert.InRange(me.Position.X, -402, -400);
+                LevelLoop(true);
+
+                Fight.Stick(0, 0, -1);
+                Fight.Hold(0, Fight.A);
+                Fight.Tick(2);
+                Fight.Release(0, Fight.A);
+                Fight.Stick(0, 0, 0);
+                for (int i = 0; i < 1200 && me.Position.Y >= 0; i++)
+                    Fight.Tick();
+                Assert.InRange(me.Position.Y, -100, -99);
+            }
+            finally
+            {
+                MBConfig.ConfigGame.GetXmlValues();
+                Fight.Stick(0, 0, 0);
+                Fight.End();
+            }
+        }
     }
 }
