@@ -60,10 +60,7 @@ namespace BelraDor.Tests
             MBBasePlayer ai = P(players[1]);
             try
             {
-                Fight.Hold(0, Fight.B);
-                Fight.Tick();
-                Fight.Enter(bomb, players[0]);
-                Fight.Release(0, Fight.B);
+                Fight.Take(0, Fight.B, bomb, players[0]);
                 Fight.Tick(24);
                 Assert.True(players[1].Physics.VelocityX < 0);
                 Fight.Stick(0, 1, 0);

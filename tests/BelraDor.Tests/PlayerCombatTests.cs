@@ -83,10 +83,7 @@ namespace BelraDor.Tests
             MBBasePlayer me = P(players[0]);
             try
             {
-                Fight.Hold(0, Fight.B);
-                Fight.Tick();
-                Fight.Enter(bomb, players[0]);
-                Fight.Release(0, Fight.B);
+                Fight.Take(0, Fight.B, bomb, players[0]);
                 Assert.True(me.HoldingObject);
                 Fight.Tap(1, Fight.X);
                 Fight.Tick(2);
@@ -119,10 +116,7 @@ namespace BelraDor.Tests
             T2DSceneObject reaper = TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("Reaper");
             try
             {
-                Fight.Hold(0, Fight.Y);
-                Fight.Tick();
-                Fight.Enter(axe, players[0]);
-                Fight.Release(0, Fight.Y);
+                Fight.Take(0, Fight.Y, axe, players[0]);
                 Assert.Equal(1, me.PlayerType);
                 mate.Health = 2;
                 Fight.Tap(1, Fight.X);
@@ -162,6 +156,7 @@ namespace BelraDor.Tests
         {
             List<TorqueObject> scene = Duel(out T2DAnimatedSprite[] players, -100);
             players[2].Position = new Vector2(-88, 0);
+            players[3].Position = new Vector2(-85, 0);
             T2DAnimatedSprite bomb = Fight.Bomb(-100), loose = Fight.Bomb(-95), axe = Fight.Weapon(1, 0), shield = Fight.Weapon(2, 0);
             scene.AddRange(new[] { bomb, loose, axe, shield });
             Fight.Start(scene, 2);
@@ -169,10 +164,7 @@ namespace BelraDor.Tests
             MBBasePlayer me = P(players[0]);
             try
             {
-                Fight.Hold(0, Fight.B);
-                Fight.Tick();
-                Fight.Enter(bomb, players[0]);
-                Fight.Release(0, Fight.B);
+                Fight.Take(0, Fight.B, bomb, players[0]);
                 Fight.Stick(0, 0.5f, 0);
                 Fight.Tick(3);
                 Assert.True(me.HoldingObject && bomb.IsMounted);
@@ -181,10 +173,7 @@ namespace BelraDor.Tests
                 Assert.False(me.HoldingObject || bomb.IsMounted);
                 Assert.True(bomb.Physics.VelocityX > 0 && bomb.Physics.VelocityY < 0);
 
-                Fight.Hold(0, Fight.Y);
-                Fight.Tick();
-                Fight.Enter(axe, players[0]);
-                Fight.Release(0, Fight.Y);
+                Fight.Take(0, Fight.Y, axe, players[0]);
                 Assert.Equal((1, 4f, 52f, 90f), (me.PlayerType, me.Strength, me.MaxMoveSpeed, me.JumpForce));
                 Assert.Equal("RED_KNI_HVY_IDL", me.IdleAnim.Name);
                 Assert.Equal("transform", Fight.State(players[0]));
@@ -197,17 +186,19 @@ namespace BelraDor.Tests
                 Assert.Equal("damage", Fight.State(players[2]));
                 Assert.True(loose.Physics.VelocityX > 0 && loose.Physics.VelocityY < 0);
                 Assert.Equal(0f, players[1].Physics.VelocityX);
+                Fight.Tick(40);
+                Fight.Tap(0, Fight.X);
+                Fight.Tick(3);
+                Assert.Equal(7f, P(players[3]).Health);
                 Fight.Tick();
+                Assert.Equal(3f, P(players[3]).Health);
 
                 Fight.Tap(0, Fight.Y);
                 Assert.Equal(0, me.PlayerType);
                 Assert.True(!axe.IsMounted && axe.Visible);
                 Fight.Tick(30);
 
-                Fight.Hold(0, Fight.Y);
-                Fight.Tick();
-                Fight.Enter(shield, players[0]);
-                Fight.Release(0, Fight.Y);
+                Fight.Take(0, Fight.Y, shield, players[0]);
                 Fight.Tick(30);
                 T2DSceneObject head = me.HeadShield.SceneObject;
                 Assert.True(me.PlayerType == 2 && head.Visible && me.ShieldInFront);
@@ -240,10 +231,7 @@ namespace BelraDor.Tests
             MBBasePlayer me = P(players[0]);
             try
             {
-                Fight.Hold(0, Fight.Y);
-                Fight.Tick();
-                Fight.Enter(shield, players[0]);
-                Fight.Release(0, Fight.Y);
+                Fight.Take(0, Fight.Y, shield, players[0]);
                 Fight.Tick(30);
                 Fight.Tap(0, Fight.B);
                 Fight.Tick(10);
@@ -292,10 +280,7 @@ namespace BelraDor.Tests
 
                 T2DAnimatedSprite bomb = Fight.Bomb(-100);
                 TorqueObjectDatabase.Instance.Register(bomb);
-                Fight.Hold(0, Fight.B);
-                Fight.Tick();
-                Fight.Enter(bomb, players[0]);
-                Fight.Release(0, Fight.B);
+                Fight.Take(0, Fight.B, bomb, players[0]);
                 Fight.Tick();
                 Fight.Tap(0, Fight.B);
                 Fight.Land(bomb);

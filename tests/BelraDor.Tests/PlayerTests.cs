@@ -28,14 +28,20 @@ namespace BelraDor.Tests
         {
             GUI.OptionsScreen menu = TestGame.Menu();
             Guide.IsTrialMode = false;
-            TestGame.Key(Keys.A);
-            while (menu.GetPlayer1ID() != p1)
-                TestGame.Key(Keys.Right);
-            TestGame.Key(Keys.Down);
-            while (menu.GetPlayer2ID() != p2)
-                TestGame.Key(Keys.Right);
-            TestGame.Key(Keys.B);
-            Guide.IsTrialMode = true;
+            try
+            {
+                TestGame.Key(Keys.A);
+                while (menu.GetPlayer1ID() != p1)
+                    TestGame.Key(Keys.Right);
+                TestGame.Key(Keys.Down);
+                while (menu.GetPlayer2ID() != p2)
+                    TestGame.Key(Keys.Right);
+                TestGame.Key(Keys.B);
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
             return menu;
         }
 
@@ -50,18 +56,20 @@ namespace BelraDor.Tests
             floor.Name = "Floor";
             scene.Add(floor);
             for (int id = 0; id < 3; id++)
-            {
-                scene.Add(LevelTests.Tower("Red", id));
-                ((T2DSceneObject)scene[scene.Count - 1]).Position = new Vector2(-350 + 50 * id, 0);
-                scene.Add(LevelTests.Tower("Blue", id));
-                ((T2DSceneObject)scene[scene.Count - 1]).Position = new Vector2(250 + 50 * id, 0);
-            }
+                scene.AddRange(new[] { Tower("Red", id, -350 + 50 * id), Tower("Blue", id, 250 + 50 * id) });
             TestGame.Scene(scene.ToArray());
             TestGame.Key(Keys.Up);
             TestGame.Press(0, GamepadInputCode.BUTTON_A);
             foreach (T2DSceneObject obj in scene.OfType<T2DSceneObject>().Where(o => o.Components.FindComponent<GarageGames.Torque.PlatformerFramework.ActorComponent>() != null))
                 Fixtures.Land(obj, floor);
             return TestGame.Instance;
+        }
+
+        private static T2DAnimatedSprite Tower(string team, int id, float x)
+        {
+            T2DAnimatedSprite tower = LevelTests.Tower(team, id);
+            tower.Position = new Vector2(x, 0);
+            return tower;
         }
 
         /// <summary>Ends the match and gives the menu back its first choices.</summary>
@@ -137,6 +145,15 @@ namespace BelraDor.Tests
         public static void Enter(T2DSceneObject pickup, T2DSceneObject fighter)
         {
             pickup.Components.FindComponent<PickupObjects.PickupTriggerComponent>().Enter(fighter);
+        }
+
+        /// <summary>The fighter on this pad walks into the pickup with the button held (B: a bomb, Y: a weapon).</summary>
+        public static void Take(int pad, GamepadInputCode button, T2DSceneObject pickup, T2DSceneObject fighter)
+        {
+            Hold(pad, button);
+            Tick();
+            Enter(pickup, fighter);
+            Release(pad, button);
         }
     }
 
@@ -237,6 +254,7 @@ namespace BelraDor.Tests
             finally
             {
                 Fight.Stick(0, 0, 0);
+                Fight.Release(0, Fight.A);
                 Fight.Release(0, Fight.X);
                 Fight.End();
             }
