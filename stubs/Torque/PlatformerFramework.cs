@@ -181,8 +181,7 @@ namespace GarageGames.Torque.PlatformerFramework
 
         /// <summary>
         /// Resolves a collision with a platform: a surface below the actor (normal pointing up)
-        /// lands it there, where it takes on the platform's velocity, and tells the platform's
-        /// behaviours.
+        /// lands it there and tells the platform's behaviours.
         /// </summary>
         public virtual void ResolveActorCollision(T2DSceneObject ourObject, T2DSceneObject theirObject, ref T2DCollisionInfo info, T2DCollisionMaterial physicsMaterial, bool handleBoth)
         {
@@ -198,7 +197,6 @@ namespace GarageGames.Torque.PlatformerFramework
             _onGround = true;
             _Jumping = false;
             _groundObjectComponent = platform;
-            _inheritedVelocity = theirObject.Physics.Velocity;
             if (_actor.Physics.VelocityY > 0.0f)
                 _actor.Physics.VelocityY = 0.0f;
             if (platform != null && !platform.ActorsCarrying.Contains(this))
