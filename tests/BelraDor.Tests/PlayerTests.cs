@@ -312,6 +312,8 @@ namespace BelraDor.Tests
             }
             finally
             {
+                // Fresh maps for pads 0 and 1 over the paused pad's, which would still take A and B.
+                Fight.Start(Fixtures.Match(out players), 2);
                 Fight.End();
             }
         }
