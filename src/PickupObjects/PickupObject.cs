@@ -561,6 +561,7 @@ namespace PickupObjects
 			_gravity = _originalGravity;
 			
 			_isHeld = false;
+			_isExploding = false;
 			_actor.CollisionsEnabled = true;
 			_holderTeam = "";
 			

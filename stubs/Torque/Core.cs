@@ -68,6 +68,9 @@ namespace GarageGames.Torque.Core
 
         public TorqueObjectType ObjectType;
 
+        /// <summary>A scene template: the database finds it by name for cloning, but its components do not run.</summary>
+        public bool IsTemplate { get; set; }
+
         /// <summary>Set true to unregister the object at the end of the tick.</summary>
         public bool MarkForDelete
         {
@@ -110,6 +113,8 @@ namespace GarageGames.Torque.Core
         {
             IsRegistered = true;
             _markForDelete = false;
+            if (IsTemplate)
+                return true;
             foreach (TorqueComponent c in _components._list.ToArray())
                 c._Register(this);
             return true;
@@ -117,8 +122,9 @@ namespace GarageGames.Torque.Core
 
         internal virtual void _OnUnregister()
         {
-            foreach (TorqueComponent c in _components._list.ToArray())
-                c._Unregister();
+            if (!IsTemplate)
+                foreach (TorqueComponent c in _components._list.ToArray())
+                    c._Unregister();
             IsRegistered = false;
         }
     }
