@@ -1022,7 +1022,7 @@ namespace PickupObjects
 									TorqueObject tbomb = Items.ItemSpawnManager.Instance.getSpawnPoint("Referee");
 									Items.RefereeMovement ref1 = tbomb.Components.FindComponent<Items.RefereeMovement>();
 									
-									if (pAnim._actorComponent._lastHitColor == "Red") 
+									if (pAnim._actorComponent._lastHitColor == "Blue") 
 									{
 										ref1.WarpTo("RefWarpBlue");
 										

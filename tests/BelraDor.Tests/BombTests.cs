@@ -18,7 +18,8 @@ namespace BelraDor.Tests
     /// <summary>A Castle Bomb level's items, as its scene holds them, and the human player's hands on pad 0.</summary>
     internal static class Bombs
     {
-        public const float Frame = 1.0f / 60.0f;
+        /// <summary>Two frames, so at least one engine tick runs.</summary>
+        public const float Frame = 2.0f / 60.0f;
 
         /// <summary>An item as the scene places it: a sprite with the item component and its pickup trigger.</summary>
         public static T2DAnimatedSprite Item(PickupObject item, string name, float x, float y)
@@ -78,6 +79,44 @@ namespace BelraDor.Tests
                 towers.Add(Tower("Blue", id, 340 + id * 10));
             }
             return towers;
+        }
+
+        /// <summary>A carrier (the referee, the stork) with its movement and its item spawn point.</summary>
+        public static T2DAnimatedSprite Carrier(string name, TorqueComponent movement, float x, float y)
+        {
+            T2DAnimatedSprite sprite = new T2DAnimatedSprite();
+            sprite.Name = name;
+            sprite.Size = new Vector2(20, 20);
+            sprite.Position = new Vector2(x, y);
+            sprite.AnimationData = Fixtures.Anim(name + "Fly", 4, true);
+            sprite.Components.Add(movement);
+            sprite.Components.Add(new Items.ItemSpawnPoint());
+            return sprite;
+        }
+
+        /// <summary>A locked-start level: both castles, the "TossBomb" template, the referee's marks and the referee.</summary>
+        public static List<TorqueObject> Level(float refereeX)
+        {
+            List<TorqueObject> level = Castles();
+            level.Add(TossTemplate());
+            level.Add(Marker("RefWarpCenter", 0, -100));
+            level.Add(Marker("RefWarpRed", -300, -100));
+            level.Add(Marker("RefWarpBlue", 300, -100));
+            level.Add(Carrier("Referee", new Items.RefereeMovement(), refereeX, -100));
+            return level;
+        }
+
+        /// <summary>The item a carrier or a fighter has mounted.</summary>
+        public static T2DSceneObject Load(T2DSceneObject carrier)
+        {
+            return TestGame.Instance.PickupObjects.Select(p => p.SceneObject).FirstOrDefault(o => o.MountedTo == carrier);
+        }
+
+        /// <summary>Runs until the tossed bomb comes down again.</summary>
+        public static void Fall(T2DSceneObject bomb)
+        {
+            for (int i = 0; i < 300 && bomb.Physics.VelocityY < 0; i++)
+                TestGame.Run(Frame);
         }
 
         /// <summary>Starts a Castle Bomb match from pad 0, so the first fighter is the human on pad 0.</summary>
@@ -173,6 +212,8 @@ namespace BelraDor.Tests
             ai.prepareSpecial();
             Bombs.Enter(other, blue);
             Assert.False(other.IsMounted);
+            // A controller outlives its match and still ticks, so it goes back to the Base class, whose special kicks nothing.
+            ai.prepareWeaponSwap();
             TestGame.Menu();
         }
 
@@ -266,6 +307,61 @@ namespace BelraDor.Tests
             Assert.True(bomb.CollisionsEnabled);
             Assert.False(pickup.IsHeld);
             Assert.True(bomb.IsRegistered);
+            TestGame.Menu();
+        }
+
+        [Fact]
+        public void AKickOrATornadoThrowsALooseBombAwayFromIt()
+        {
+            T2DAnimatedSprite red = Fixtures.Player("Red", -100);
+            T2DAnimatedSprite near = Bombs.Item(new ExplodeTossObject(), "near", -90, 0);
+            WeaponPickup cleaver = new WeaponPickup();
+            cleaver.WeaponType = MBConfig.ConfigGame.classHeavy;
+            T2DAnimatedSprite weapon = Bombs.Item(cleaver, "cleaver", -100, 0);
+            List<T2DAnimatedSprite> row = Enumerable.Range(0, 13).Select(i => Bombs.Item(new ExplodeTossObject(), "row" + i, -180 + i * 30, -90)).ToList();
+            T2DSceneObject floor = Fixtures.Floor(0, 20);
+            Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { red, near, weapon, floor }).Concat(row).ToArray());
+            foreach (T2DSceneObject actor in row.Concat(new[] { red, near }))
+                Fixtures.Land(actor, floor);
+
+            Bombs.Button(GamepadInputCode.BUTTON_Y, weapon);
+            TestGame.Run(0.7f);
+            Bombs.Button(GamepadInputCode.BUTTON_B);
+            Assert.True(near.Physics.VelocityX > 0 && near.Physics.VelocityY < 0);
+
+            T2DAnimatedSprite tornado = new T2DAnimatedSprite();
+            tornado.AnimationData = Fixtures.Anim("tornado", 4, true);
+            tornado.Components.Add(new EnvEffects.TornadoObject());
+            TorqueObjectDatabase.Instance.Register(tornado);
+            for (int i = 0; i < 30 && row.All(b => b.Physics.VelocityY == 0); i++)
+                TestGame.Run(Bombs.Frame);
+            T2DAnimatedSprite thrown = row.First(b => b.Physics.VelocityY < 0);
+            Assert.Equal(System.Math.Sign(thrown.Position.X - tornado.Position.X), System.Math.Sign(thrown.Physics.VelocityX));
+            ((MBBaseController)TestGame.Instance.Players[0]).prepareWeaponSwap();
+            TestGame.Menu();
+        }
+
+        [Fact]
+        public void BombSpawnPointsAreWhereBombsRespawnAndWithoutOneABombKeepsItsPlace()
+        {
+            T2DSceneObject left = Bombs.Marker("left", -50, -30), right = Bombs.Marker("right", 50, -30);
+            left.Components.Add(new bombRespawn());
+            right.Components.Add(new bombRespawn());
+            Game game = Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { Fixtures.Player("Red", -100), left, right }).ToArray());
+            List<Vector2> picks = Enumerable.Range(0, 40).Select(i => game.respawnMgr.getNextBombSpawnPoint()).Distinct().ToList();
+            Assert.Equal(2, picks.Count);
+            Assert.Contains(left.Position, picks);
+            Assert.Contains(right.Position, picks);
+
+            T2DAnimatedSprite bomb = Bombs.Item(new ExplodeTossObject(), "bomb", -100, 0);
+            T2DSceneObject floor = Fixtures.Floor(0, 20);
+            Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { Fixtures.Player("Red", -100), bomb, floor }).ToArray());
+            Fixtures.Land(Bombs.Human, floor);
+            Bombs.Arm(bomb);
+            Fixtures.Land(bomb, floor);
+            TestGame.Run(0.5f);
+            Assert.Equal(Vector2.Zero, game.respawnMgr.getNextBombSpawnPoint());
+            Assert.Equal(new Vector2(-100, 0), bomb.Position);
             TestGame.Menu();
         }
     }
