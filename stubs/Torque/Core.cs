@@ -122,9 +122,13 @@ namespace GarageGames.Torque.Core
 
         internal virtual void _OnUnregister()
         {
-            if (!IsTemplate)
-                foreach (TorqueComponent c in _components._list.ToArray())
-                    c._Unregister();
+            if (IsTemplate)
+            {
+                IsRegistered = false;
+                return;
+            }
+            foreach (TorqueComponent c in _components._list.ToArray())
+                c._Unregister();
             IsRegistered = false;
         }
     }

@@ -256,7 +256,7 @@ namespace GarageGames.Torque.PlatformerFramework
             a._damageAnim = _damageAnim;
         }
 
-        /// <summary>One tick: physics state, its physics, facing the way it moves, the move, then the animation state.</summary>
+        /// <summary>One tick: physics state, its physics, the move, then the animation state.</summary>
         private void _tick(float elapsed)
         {
             FSM.Instance.Execute(this);
@@ -264,6 +264,7 @@ namespace GarageGames.Torque.PlatformerFramework
             if (state != null)
                 state.UpdatePhysics(this, elapsed);
             _previousTotalVelocityX = _moveSpeed.X + _inheritedVelocity.X;
+            // The actor faces the way it is told to move.
             if (_moveLeft)
                 _actor.FlipX = true;
             else if (_moveRight)

@@ -94,11 +94,10 @@ namespace BelraDor.Tests
             return sprite;
         }
 
-        /// <summary>A locked-start level: both castles, the "TossBomb" template, the referee's marks and the referee.</summary>
+        /// <summary>A locked-start level: the "TossBomb" template, the referee's marks and the referee.</summary>
         public static List<TorqueObject> Level(float refereeX)
         {
-            List<TorqueObject> level = Castles();
-            level.Add(TossTemplate());
+            List<TorqueObject> level = new List<TorqueObject> { TossTemplate() };
             level.Add(Marker("RefWarpCenter", 0, -100));
             level.Add(Marker("RefWarpRed", -300, -100));
             level.Add(Marker("RefWarpBlue", 300, -100));
@@ -119,10 +118,11 @@ namespace BelraDor.Tests
                 TestGame.Run(Frame);
         }
 
-        /// <summary>Starts a Castle Bomb match from pad 0, so the first fighter is the human on pad 0.</summary>
+        /// <summary>Starts a Castle Bomb match with both castles from pad 0, so the first fighter is the human on pad 0.</summary>
         public static Game Start(params TorqueObject[] objects)
         {
             List<TorqueObject> scene = Fixtures.PlayerSupport();
+            scene.AddRange(Castles());
             scene.AddRange(objects);
             TestGame.Menu();
             TestGame.Scene(scene.ToArray());
@@ -238,7 +238,7 @@ namespace BelraDor.Tests
             T2DAnimatedSprite bomb = Bombs.Item(new ExplodeTossObject(), "bomb", -100, 0);
             T2DAnimatedSprite projectile = Bombs.Item(new ExplodingProjectile(), "projectile", -100, 0);
             T2DSceneObject floor = Fixtures.Floor(0, 20), ledge = Bombs.Platform(new FloatingPlatform(), -100, -40);
-            Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { red, bomb, projectile, floor, ledge }).ToArray());
+            Bombs.Start(red, bomb, projectile, floor, ledge);
             Fixtures.Land(red, floor);
 
             PickupObject toss = Toss(bomb, -1);
@@ -282,7 +282,7 @@ namespace BelraDor.Tests
             T2DAnimatedSprite bomb = Bombs.Item(new ExplodeTossObject(), "bomb", -100, 0);
             T2DSceneObject floor = Fixtures.Floor(0, 20), spawn = Bombs.Marker("spawn", 50, -30);
             spawn.Components.Add(new bombRespawn());
-            Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { red, blue, bomb, floor, spawn }).ToArray());
+            Bombs.Start(red, blue, bomb, floor, spawn);
             Fixtures.Land(red, floor);
             PickupObject pickup = Bombs.Of(bomb);
 
@@ -320,7 +320,7 @@ namespace BelraDor.Tests
             T2DAnimatedSprite weapon = Bombs.Item(cleaver, "cleaver", -100, 0);
             List<T2DAnimatedSprite> row = Enumerable.Range(0, 13).Select(i => Bombs.Item(new ExplodeTossObject(), "row" + i, -180 + i * 30, -90)).ToList();
             T2DSceneObject floor = Fixtures.Floor(0, 20);
-            Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { red, near, weapon, floor }).Concat(row).ToArray());
+            Bombs.Start(row.Concat(new TorqueObject[] { red, near, weapon, floor }).ToArray());
             foreach (T2DSceneObject actor in row.Concat(new[] { red, near }))
                 Fixtures.Land(actor, floor);
 
@@ -337,7 +337,7 @@ namespace BelraDor.Tests
                 TestGame.Run(Bombs.Frame);
             T2DAnimatedSprite thrown = row.First(b => b.Physics.VelocityY < 0);
             Assert.Equal(System.Math.Sign(thrown.Position.X - tornado.Position.X), System.Math.Sign(thrown.Physics.VelocityX));
-            ((MBBaseController)TestGame.Instance.Players[0]).prepareWeaponSwap();
+            ((MBBaseController)TestGame.Instance.Players[0]).prepareWeaponSwap(); // back to Base, as in the pickup test
             TestGame.Menu();
         }
 
@@ -347,7 +347,7 @@ namespace BelraDor.Tests
             T2DSceneObject left = Bombs.Marker("left", -50, -30), right = Bombs.Marker("right", 50, -30);
             left.Components.Add(new bombRespawn());
             right.Components.Add(new bombRespawn());
-            Game game = Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { Fixtures.Player("Red", -100), left, right }).ToArray());
+            Game game = Bombs.Start(Fixtures.Player("Red", -100), left, right);
             List<Vector2> picks = Enumerable.Range(0, 40).Select(i => game.respawnMgr.getNextBombSpawnPoint()).Distinct().ToList();
             Assert.Equal(2, picks.Count);
             Assert.Contains(left.Position, picks);
@@ -355,7 +355,7 @@ namespace BelraDor.Tests
 
             T2DAnimatedSprite bomb = Bombs.Item(new ExplodeTossObject(), "bomb", -100, 0);
             T2DSceneObject floor = Fixtures.Floor(0, 20);
-            Bombs.Start(Bombs.Castles().Concat(new TorqueObject[] { Fixtures.Player("Red", -100), bomb, floor }).ToArray());
+            Bombs.Start(Fixtures.Player("Red", -100), bomb, floor);
             Fixtures.Land(Bombs.Human, floor);
             Bombs.Arm(bomb);
             Fixtures.Land(bomb, floor);

@@ -83,7 +83,7 @@ namespace BelraDor.Tests
         [Fact]
         public void TowerDamageCascadesFromALowOrDestroyedTowerToItsNeighbours()
         {
-            Bombs.Start(Bombs.Castles().ToArray());
+            Bombs.Start();
             Dictionary<int, CastleTower> blue = CastleTowerMgr.BlueCastle;
             (int tower, float[] after)[] hits =
             {
