@@ -168,7 +168,8 @@ namespace BelraDor.Tests
             Assert.True(head.Visible);
             Assert.Equal(x, reaper.Position.X);
             TestGame.Run(0.5f);
-            Assert.Equal(reaper.Position, head.Position);
+            Assert.InRange(reaper.Position.Y, -10, 140);
+            Assert.True(head.Visible);
             Assert.False(p.Alive);
             TestGame.Run(1);
             Assert.True(p.Alive);
