@@ -68,8 +68,8 @@ namespace GarageGames.Torque.Core
 
         public TorqueObjectType ObjectType;
 
-        /// <summary>A template is registered to be found and cloned; its components stay asleep, and its clones are no templates.</summary>
-        public bool IsTemplate;
+        /// <summary>A scene template: the database finds it by name for cloning, but its components do not run.</summary>
+        public bool IsTemplate { get; set; }
 
         /// <summary>Set true to unregister the object at the end of the tick.</summary>
         public bool MarkForDelete

@@ -269,6 +269,11 @@ namespace GarageGames.Torque.PlatformerFramework
             if (state != null)
                 state.UpdatePhysics(this, elapsed);
             _previousTotalVelocityX = _moveSpeed.X + _inheritedVelocity.X;
+            // The actor faces the way it is told to move.
+            if (_moveLeft)
+                _actor.FlipX = true;
+            else if (_moveRight)
+                _actor.FlipX = false;
             _actor.UpdatePosition(elapsed);
             if (_animationManager != null)
                 FSM.Instance.Execute(_animationManager);
