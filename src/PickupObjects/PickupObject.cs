@@ -1022,7 +1022,7 @@ namespace PickupObjects
 									TorqueObject tbomb = Items.ItemSpawnManager.Instance.getSpawnPoint("Referee");
 									Items.RefereeMovement ref1 = tbomb.Components.FindComponent<Items.RefereeMovement>();
 									
-									if (pAnim._actorComponent._lastHitColor == "Blue") 
+									if (pAnim._actorComponent._lastHitColor == "Red") 
 									{
 										ref1.WarpTo("RefWarpBlue");
 										

@@ -49,7 +49,7 @@ namespace BelraDor.Tests
         }
 
         [Fact]
-        public void AfterACastleHitTheRefereeCarriesANewBombFromTheHitCastleToTheHitters()
+        public void AfterACastleHitTheRefereeCarriesANewBombFromTheHittersCornerToTheHitCastle()
         {
             T2DAnimatedSprite red = Fixtures.Player("Red", -100);
             T2DSceneObject floor = Fixtures.Floor(0, 20);
@@ -70,10 +70,10 @@ namespace BelraDor.Tests
             Assert.False(bomb.IsRegistered);
             T2DSceneObject next = Bombs.Load(referee);
             Assert.Equal("TossBombCP", next.Name);
-            Assert.InRange(referee.Position.X, 270, 330);
+            Assert.InRange(referee.Position.X, -330, -270);
             for (int i = 0; i < 300 && !Bombs.P(red).CanMove; i++)
                 TestGame.Run(Bombs.Frame);
-            Assert.InRange(referee.Position.X, -302, -298);
+            Assert.InRange(referee.Position.X, 298, 302);
             Assert.Same(referee, next.MountedTo);
             Thread.Sleep(550);
             TestGame.Run(Bombs.Frame);

@@ -279,6 +279,7 @@ namespace BelraDor.Tests
                 Assert.True(players[2].Physics.VelocityX < 0 && players[2].Physics.VelocityY < 0);
 
                 T2DAnimatedSprite bomb = Fight.Bomb(-100);
+                bomb.Components.FindComponent<PickupObjects.PickupObject>().ExplodeAnim = Fixtures.Anim("explosion");
                 TorqueObjectDatabase.Instance.Register(bomb);
                 Fight.Take(0, Fight.B, bomb, players[0]);
                 Fight.Tick();
