@@ -118,7 +118,8 @@ namespace GarageGames.Torque.XNA
             float scaled = seconds * _engineComponent.GameTimeScale;
             _engineComponent.TorqueTime += scaled * 1000.0f;
             _tickTime += scaled;
-            while (_tickTime >= ProcessList.TickSeconds)
+            // A frame of one tick's length runs that tick, despite TimeSpan's rounding.
+            while (_tickTime >= ProcessList.TickSeconds - 0.00001f)
             {
                 _tickTime -= ProcessList.TickSeconds;
                 Tick();
