@@ -10,7 +10,6 @@ namespace GarageGames.Torque.Materials
 {
     public class SimpleMaterial
     {
-        public string TextureFilename;
         public bool IsTranslucent;
         public bool IsColorBlended;
     }

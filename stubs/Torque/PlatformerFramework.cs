@@ -16,7 +16,6 @@ namespace GarageGames.Torque.PlatformerFramework
     {
         private static TorqueObjectType _type(string name) { return TorqueObjectDatabase.Instance.GetObjectType(name); }
 
-        public static readonly TorqueObjectType ActorObjectType = _type("actor");
         public static readonly TorqueObjectType PlayerObjectType = _type("player");
         public static readonly TorqueObjectType EnemyObjectType = _type("enemy");
         public static readonly TorqueObjectType PlatformObjectType = _type("platform");
@@ -101,7 +100,6 @@ namespace GarageGames.Torque.PlatformerFramework
 
         public bool Alive { get { return _alive; } }
         public float Health { get { return _health; } set { _health = value; } }
-        public float MaxHealth { get { return _maxHealth; } set { _maxHealth = value; } }
         public int Lives { get { return _lives; } set { _lives = value; } }
         public bool AllowRespawn { get { return _allowRespawn; } set { _allowRespawn = value; } }
         public Vector2 RespawnPosition { get { return _respawnPosition; } set { _respawnPosition = value; } }
@@ -224,7 +222,6 @@ namespace GarageGames.Torque.PlatformerFramework
             if (_actor == null)
                 return false;
             _actor._actorDriven = true;
-            _actor.SetObjectType(PlatformerData.ActorObjectType, true);
             _respawnPosition = _actor.Position;
             _alive = true;
             _health = _maxHealth;
@@ -474,13 +471,6 @@ namespace GarageGames.Torque.PlatformerFramework
             mover.Controller = this;
         }
 
-        public virtual void UnpossessMover(ActorComponent mover)
-        {
-            _movers.Remove(mover);
-            if (mover.Controller == this)
-                mover.Controller = null;
-        }
-
         /// <summary>Told when a possessed actor has spawned.</summary>
         public virtual void ActorSpawned(ActorComponent actor) { }
 
@@ -605,7 +595,6 @@ namespace GarageGames.Torque.PlatformerFramework
         public T2DSceneObject SceneObject { get { return _sceneObject; } }
 
         public void Start() { IsRunning = true; }
-        public void Stop() { IsRunning = false; }
 
         protected override bool _OnRegister(TorqueObject owner)
         {

@@ -16,14 +16,9 @@ namespace GarageGames.Torque.T2D
     {
         public Vector2 Normal;
         public Vector2 Position;
-        public float TimeOfImpact;
     }
 
-    public class T2DCollisionMaterial
-    {
-        public float Friction;
-        public float Restitution;
-    }
+    public class T2DCollisionMaterial { }
 
     public delegate void T2DResolveCollisionDelegate(T2DSceneObject ourObject, T2DSceneObject theirObject, ref T2DCollisionInfo info, T2DCollisionMaterial physicsMaterial, bool handleBoth);
     public delegate void T2DOnCollisionDelegate(T2DSceneObject ourObject, T2DSceneObject theirObject, T2DCollisionInfo info, ref T2DResolveCollisionDelegate resolve, ref T2DCollisionMaterial physicsMaterial);
@@ -76,7 +71,6 @@ namespace GarageGames.Torque.T2D
         public Vector2 Size { get; set; }
         public float Rotation { get; set; }
         public bool FlipX { get; set; }
-        public bool FlipY { get; set; }
         public bool Visible { get; set; } = true;
         public float VisibilityLevel { get; set; } = 1.0f;
         public int Layer { get; set; }
@@ -177,7 +171,6 @@ namespace GarageGames.Torque.T2D
             o.Size = Size;
             o.Rotation = Rotation;
             o.FlipX = FlipX;
-            o.FlipY = FlipY;
             o.Visible = Visible;
             o.VisibilityLevel = VisibilityLevel;
             o.Layer = Layer;
@@ -196,11 +189,6 @@ namespace GarageGames.Torque.T2D
             Dismount();
             base._OnUnregister();
         }
-    }
-
-    public class T2DStaticSprite : T2DSceneObject
-    {
-        public object Material;
     }
 
     public class T2DAnimationData : TorqueObject
@@ -230,7 +218,6 @@ namespace GarageGames.Torque.T2D
 
         public bool PlayOnLoad;
         public int CurrentFrame;
-        public object Material;
 
         public T2DAnimationData AnimationData
         {
@@ -248,16 +235,6 @@ namespace GarageGames.Torque.T2D
             CurrentFrame = 0;
             _frameTime = 0.0f;
             _playing = data != null;
-        }
-
-        public void PlayAnimation()
-        {
-            PlayAnimation(_animationData);
-        }
-
-        public void PauseAnimation(bool pause)
-        {
-            _playing = !pause && _animationData != null;
         }
 
         public void SetAnimationFrame(uint frame)
@@ -298,7 +275,6 @@ namespace GarageGames.Torque.T2D
             T2DAnimatedSprite o = (T2DAnimatedSprite)obj;
             o._animationData = _animationData;
             o.PlayOnLoad = PlayOnLoad;
-            o.Material = Material;
             o.CurrentFrame = CurrentFrame;
         }
     }
@@ -318,12 +294,10 @@ namespace GarageGames.Torque.T2D
             AnimatePositionTarget = target;
             Position = target;
         }
-        public float ShakeTime { get; private set; }
 
         public void StartShake(float magnitude, float time)
         {
             ShakeMagnitude = magnitude;
-            ShakeTime = time;
         }
     }
 
