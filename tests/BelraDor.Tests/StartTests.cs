@@ -20,6 +20,7 @@ namespace BelraDor.Tests
             TestGame.Run(0.3f);
             Assert.Same(game.OptionsScreen, GUICanvas.Instance.ContentControl);
             Assert.Contains("data\\images\\GUI\\Menu2\\MenuBG_trial.png", TestGame.VisibleArt(game.OptionsScreen));
+            Assert.Contains("data\\images\\GUI\\Overlay.png", TestGame.VisibleArt(game.OptionsScreen));
         }
 
         [Fact]
