@@ -37,15 +37,6 @@ namespace GarageGames.Torque.PlatformerFramework
 
     public class ActorComponent : TorqueComponent, IFSMObject
     {
-        /// <summary>Runs the actor each tick (kept apart so subclasses may tick on their own).</summary>
-        private class Ticker : ITickObject
-        {
-            private readonly ActorComponent _actorComponent;
-            public Ticker(ActorComponent actorComponent) { _actorComponent = actorComponent; }
-            public void ProcessTick(Move move, float elapsed) { _actorComponent._tick(elapsed); }
-            public void InterpolateTick(float k) { }
-        }
-
         protected T2DSceneObject _actor;
         protected T2DSceneObject _sceneObject;
         protected T2DAnimatedSprite _animatedSprite;
@@ -230,7 +221,8 @@ namespace GarageGames.Torque.PlatformerFramework
             _createAnimationManager();
             _animationManager._init();
             _actor.Collision.OnCollision += OnCollision;
-            ProcessList.Instance.AddTickCallback(owner, new Ticker(this));
+            // Ticks through its own callback, so subclasses may tick on their own.
+            ProcessList.Instance.AddTickCallback(owner, new TickAction(_tick));
             return true;
         }
 
@@ -576,14 +568,6 @@ namespace GarageGames.Torque.PlatformerFramework
     /// <summary>Moves its object back and forth along its path nodes while running.</summary>
     public class PlatformMoveComponent : TorqueComponent
     {
-        private class Ticker : ITickObject
-        {
-            private readonly PlatformMoveComponent _mover;
-            public Ticker(PlatformMoveComponent mover) { _mover = mover; }
-            public void ProcessTick(Move move, float elapsed) { _mover._tick(elapsed); }
-            public void InterpolateTick(float k) { }
-        }
-
         protected T2DSceneObject _sceneObject;
         private int _node;
         private int _direction = 1;
@@ -602,7 +586,7 @@ namespace GarageGames.Torque.PlatformerFramework
             if (!base._OnRegister(owner))
                 return false;
             IsRunning = StartOnRegister;
-            ProcessList.Instance.AddTickCallback(owner, new Ticker(this));
+            ProcessList.Instance.AddTickCallback(owner, new TickAction(_tick));
             return true;
         }
 

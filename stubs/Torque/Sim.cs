@@ -49,6 +49,15 @@ namespace GarageGames.Torque.Sim
         public Move Move = new Move();
     }
 
+    /// <summary>A tick callback that runs a stand-in component's own tick.</summary>
+    internal class TickAction : ITickObject
+    {
+        private readonly Action<float> _tick;
+        public TickAction(Action<float> tick) { _tick = tick; }
+        public void ProcessTick(Move move, float elapsed) { _tick(elapsed); }
+        public void InterpolateTick(float k) { }
+    }
+
     /// <summary>Calls each tick callback's ProcessTick once a tick.</summary>
     public class ProcessList
     {
