@@ -33,22 +33,12 @@ namespace BelraDor.Tests
 
         private static TorqueFolder Overlay { get { return (TorqueFolder)GUI.MBGUI.Instance.GUI; } }
 
-        /// <summary>Starts a match from the menu's Start entry, with the given scene.</summary>
-        private static Game StartMatch(params TorqueObject[] scene)
-        {
-            TestGame.Menu();
-            TestGame.Scene(scene);
-            TestGame.Key(Keys.Up);
-            TestGame.Key(Keys.A);
-            return TestGame.Instance;
-        }
-
         [Fact]
         public void LoadLevelMakesTheMatchFromTheMenuAndTheScene()
         {
             T2DSceneObject referee = new T2DSceneObject();
             referee.Name = "Referee";
-            Game game = StartMatch(referee);
+            Game game = TestGame.StartMatch(referee);
 
             Assert.NotNull(game.respawnMgr);
             Assert.NotNull(game.itemMgr);
@@ -72,7 +62,7 @@ namespace BelraDor.Tests
         public void CastleBombEndsWhenATeamHasNoTowerHealthLeft()
         {
             T2DAnimatedSprite red = Tower("Red", 0), blue = Tower("Blue", 0);
-            Game game = StartMatch(red, blue);
+            Game game = TestGame.StartMatch(red, blue);
             TestGame.Run(0.5f);
             Assert.False(game.CurrentMode.GameOver);
 
@@ -115,7 +105,7 @@ namespace BelraDor.Tests
         [Fact]
         public void EnterPausesAndResumesTheMatch()
         {
-            Game game = StartMatch(Tower("Red", 0), Tower("Blue", 0));
+            Game game = TestGame.StartMatch(Tower("Red", 0), Tower("Blue", 0));
             TestGame.Key(Keys.Enter);
             Assert.True(game._paused);
             float time = game.Engine.TorqueTime;
@@ -131,7 +121,7 @@ namespace BelraDor.Tests
         public void ReloadResetsAndStartsAFreshMatchThatEndsOnce()
         {
             T2DAnimatedSprite red = Tower("Red", 0), blue = Tower("Blue", 0);
-            Game game = StartMatch(red, blue);
+            Game game = TestGame.StartMatch(red, blue);
             TestGame.Key(Keys.Enter);
             GUI.MBGUI.Instance.toggleBlueWinImage(true);
             GameplayLogic.BaseGame first = game.CurrentMode;
@@ -164,7 +154,7 @@ namespace BelraDor.Tests
         [Fact]
         public void MainMenuEndsTheMatchAndShowsTheFirstEntry()
         {
-            Game game = StartMatch(Tower("Red", 0), Tower("Blue", 0));
+            Game game = TestGame.StartMatch(Tower("Red", 0), Tower("Blue", 0));
             GameplayLogic.BaseGame mode = game.CurrentMode;
             TestGame.Key(Keys.Down);
             game.MainMenu();

@@ -55,10 +55,7 @@ namespace BelraDor.Tests
             Game game = TestGame.Instance;
             TestGame.Menu();
             game.SetGameMode(mode);
-            T2DSceneCamera camera = new T2DSceneCamera();
-            camera.Name = "Camera";
-            camera.Extent = new Vector2(800, 450);
-            TorqueObjectDatabase.Instance.Register(camera);
+            TorqueObjectDatabase.Instance.Register(TestGame.ArenaCamera());
             game.SceneLoader.Load("data\\levels\\Empty_new.txscene");
             game.LoadLevel();
             foreach (TorqueObject obj in scene)

@@ -159,15 +159,6 @@ namespace BelraDor.Tests
 
     public class PlayerTests
     {
-        internal static Game StartMatch(out T2DAnimatedSprite[] players)
-        {
-            TestGame.Menu();
-            TestGame.Scene(Fixtures.Match(out players).ToArray());
-            TestGame.Key(Keys.Up);
-            TestGame.Key(Keys.A);
-            return TestGame.Instance;
-        }
-
         private static MBBasePlayer P(T2DSceneObject sprite) { return Fight.P(sprite); }
 
         private static List<GUISceneview> Views(Game game) { return game.PlayScreen.Children.OfType<GUISceneview>().ToList(); }

@@ -35,16 +35,32 @@ namespace BelraDor.Tests
         /// <summary>The scene paths loaded since the last Scene call.</summary>
         public static readonly List<string> ScenePaths = new List<string>();
 
-        /// <summary>Puts these objects, and an arena camera, in the level scenes LoadLevel loads.</summary>
-        public static void Scene(params TorqueObject[] objects)
+        /// <summary>The scene's "Camera", whose view gives the arena's bounds.</summary>
+        public static T2DSceneCamera ArenaCamera()
         {
             T2DSceneCamera camera = new T2DSceneCamera();
             camera.Name = "Camera";
             camera.Extent = new Vector2(800, 450);
-            List<TorqueObject> scene = new List<TorqueObject> { camera };
+            return camera;
+        }
+
+        /// <summary>Puts these objects, and an arena camera, in the level scenes LoadLevel loads.</summary>
+        public static void Scene(params TorqueObject[] objects)
+        {
+            List<TorqueObject> scene = new List<TorqueObject> { ArenaCamera() };
             scene.AddRange(objects);
             ScenePaths.Clear();
             SceneLoader.SceneObjects = path => { ScenePaths.Add(path); return path.Contains("CastleBomb") ? scene : null; };
+        }
+
+        /// <summary>Starts a match with this scene from the menu's Start entry, on the keyboard.</summary>
+        public static Game StartMatch(params TorqueObject[] scene)
+        {
+            Menu();
+            Scene(scene);
+            Key(Microsoft.Xna.Framework.Input.Keys.Up);
+            Key(Microsoft.Xna.Framework.Input.Keys.A);
+            return Instance;
         }
 
         /// <summary>Runs frames of 1/60 s for the given time.</summary>

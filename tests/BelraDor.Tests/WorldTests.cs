@@ -21,11 +21,7 @@ namespace BelraDor.Tests
         {
             List<TorqueObject> scene = Fixtures.Match(out players);
             scene.AddRange(objects);
-            TestGame.Menu();
-            TestGame.Scene(scene.ToArray());
-            TestGame.Key(Keys.Up);
-            TestGame.Key(Keys.A);
-            return TestGame.Instance;
+            return TestGame.StartMatch(scene.ToArray());
         }
 
         /// <summary>A blimp whose marquee text the test can read.</summary>
