@@ -87,7 +87,7 @@ namespace EnvEffects
             {
                 tornadoObject.Position = new Vector2(tornadoObject.Position.X + _speedX, tornadoObject.Position.Y - _speed / 3);
                 tornadoObject.Position = new Vector2(tornadoObject.Position.X,
-                        MathHelper.Clamp(tornadoObject.Position.Y, tornadoObject.Position.Y - 1, curPoint));
+                        MathHelper.Clamp(tornadoObject.Position.Y, curPoint, tornadoObject.Position.Y));
             }
 
             // Arrival is judged on Y truncated to int.

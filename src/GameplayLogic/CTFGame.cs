@@ -39,6 +39,9 @@ namespace GameplayLogic
 
         public virtual void ProcessTick(Move move, float elapsed)
         {
+            if (_gameOver)
+                return;
+
             // Scores are copied from the triggers rather than counted here; an unknown TeamColor
             // string is ignored.
             foreach (BelraDor.OtherObjects.FlagCaptureTrigger fCaptureTrigger in _capturePoints)

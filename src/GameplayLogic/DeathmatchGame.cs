@@ -43,23 +43,21 @@ namespace GameplayLogic
         {
             if (!_gameOver)
             {
-                // Equality is tested rather than >=, so a score that skips past 25 would never end
-                // the game.
-                if (_redScore == _maxScore)
+                if (_redScore >= _maxScore)
                 {
                     BelraDor.GUI.MBGUI.Instance.toggleRedWinImage(true);
                     EndGame();
                 }
-                if (_blueScore == _maxScore)
+                if (_blueScore >= _maxScore)
                 {
                     BelraDor.GUI.MBGUI.Instance.toggleBlueWinImage(true);
                     EndGame();
                 }
-                if (_greenScore == _maxScore)
+                if (_greenScore >= _maxScore)
                 {
                     EndGame();
                 }
-                if (_yellowScore == _maxScore)
+                if (_yellowScore >= _maxScore)
                 {
                     EndGame();
                 }

@@ -220,13 +220,12 @@ namespace GameplayLogic
 
         private void checkTeamScores()
         {
-            // Scores must equal the win value exactly (9000); a score that jumps past it never
-            // ends the game.
-            if (_redScore == _winByTotalScoreValue || _blueScore == _winByTotalScoreValue || _greenScore == _winByTotalScoreValue || _yellowScore == _winByTotalScoreValue)
+            // Reaching or passing the win value (9000) ends the game.
+            if (_redScore >= _winByTotalScoreValue || _blueScore >= _winByTotalScoreValue || _greenScore >= _winByTotalScoreValue || _yellowScore >= _winByTotalScoreValue)
             {
                 if (!_gameOver)
                 {
-                    if (_redScore == _winByTotalScoreValue)
+                    if (_redScore >= _winByTotalScoreValue)
                     {
                         MBGUI.Instance.toggleRedWinImage(true);
                     }

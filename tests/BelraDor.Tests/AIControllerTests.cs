@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using BelraDor.Player;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.T2D;
@@ -33,6 +34,8 @@ namespace BelraDor.Tests
             MBBasePlayer ai = P(players[1]);
             try
             {
+                // SetVibration keeps no state, so the pad a computer player's hit rumbles is read from the controller.
+                Assert.Equal(-1, typeof(MBBaseController).GetField("_myPadID", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai.MyController));
                 CastleTowerMgr.BlueCastle[0].TakeDamage(1);
                 for (int i = 0; i < 400 && !ai.CanDoSpecial; i++)
                     Fight.Tick();

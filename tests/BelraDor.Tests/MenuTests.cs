@@ -157,6 +157,11 @@ namespace BelraDor.Tests
             TestGame.Key(Keys.A);
             Assert.Equal(4, game.Player1PadID);
             Assert.Equal(3, game.Player2PadID);
+
+            TestGame.Menu();
+            TestGame.Key(Keys.Up);
+            TestGame.Press(3, GamepadInputCode.BUTTON_A);
+            Assert.Equal(2, game.Player2PadID);
             TestGame.Menu();
         }
     }

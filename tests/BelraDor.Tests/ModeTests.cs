@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using BelraDor.Player;
 using GarageGames.Torque.Core;
@@ -212,7 +213,7 @@ namespace BelraDor.Tests
                 SpawnRobot(game).Die(1000, players[2]);
                 Assert.Equal(100, invasion.GetTeamScore("Blue"));
 
-                invasion.UpdateTeamScore("Red", 8500);
+                invasion.UpdateTeamScore("Red", 8600);
                 SpawnRobot(game).Die(1000, players[0]);
                 Assert.False(game.CurrentMode.GameOver);
                 TestGame.Run(0.05f);
@@ -330,11 +331,14 @@ namespace BelraDor.Tests
                 }
                 Assert.True(game.CurrentMode.GameOver);
                 Assert.Contains(RedWins, TestGame.VisibleArt(Overlay));
+
+                StartMode(2, Fixtures.Match(out _));
+                TestGame.Run(0.1f);
+                Assert.False(game.CurrentMode.GameOver);
+                Assert.Equal(0, typeof(GameplayLogic.BaseGame).GetField("_redScore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
             }
             finally
             {
-                // The old mode keeps ticking and copying its triggers' counts into the shared scores.
-                GameplayLogic.CTFGame.Instance.CapturePoints.Clear();
                 End();
             }
         }
@@ -362,6 +366,7 @@ namespace BelraDor.Tests
                 redVictim.TakeDamage(100, players[2]);
                 blueVictim.Respawn();
                 blueVictim.TakeDamage(100, players[1]);
+                P(players[2]).TakeDamage(100, players[1]);
                 TestGame.Run(0.1f);
                 Assert.True(game.CurrentMode.GameOver);
                 Assert.Contains(RedWins, TestGame.VisibleArt(Overlay));

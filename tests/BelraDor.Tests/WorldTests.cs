@@ -253,6 +253,9 @@ namespace BelraDor.Tests
                 for (int pick = 0; pick < 100 && Tornados().Count == 0; pick++)
                     ModeTests.Fire(chaos);
                 T2DSceneObject tornado = Tornados().Single();
+                tornado.Position = new Vector2(0, 100);
+                TestGame.Run(1.0f / 60.0f);
+                Assert.Equal(100 - System.Math.Abs(tornado.Position.X) / 3, tornado.Position.Y, 3);
                 Vector2 at = tornado.Position;
                 T2DSceneObject floor = Fixtures.Floor(at.X, at.Y + 10);
                 TorqueObjectDatabase.Instance.Register(floor);

@@ -376,7 +376,7 @@ namespace BelraDor.GUI
                     }
                     //just select the next player higher then
                     //player 1 is signed in and player 2 chosen is signed in
-                    else if (Game.Instance.Player1PadID < 4)
+                    else if (Game.Instance.Player1PadID < 3)
                     {
                         Game.Instance.Player2PadID = Game.Instance.Player1PadID + 1;
                     }
@@ -390,7 +390,7 @@ namespace BelraDor.GUI
                 else
                 {
                     //player 1 has not signed in and player two chosen is not signed in
-                    if (Game.Instance.Player1PadID < 4)
+                    if (Game.Instance.Player1PadID < 3)
                     {
                         Game.Instance.Player2PadID = Game.Instance.Player1PadID + 1;
                     }

@@ -59,6 +59,7 @@ namespace BelraDor.Player
         /// </summary>
         public override void Initialize(int i_PadID)
         {
+            _myPadID = i_PadID;
             _myId = Game.Instance.Players.Count - 1;
             _cur_time = 0;
             m_CurProcessDelay = 0;
