@@ -391,7 +391,7 @@ namespace GarageGames.Torque.PlatformerFramework
 
             public void _playAnimation(T2DAnimationData data)
             {
-                if (_actor._animatedSprite != null && data != null)
+                if (_actor._animatedSprite != null)
                     _actor._animatedSprite.PlayAnimation(data);
             }
 

@@ -63,6 +63,7 @@ namespace GarageGames.Torque.T2D
         private T2DSceneObject _mount;
         private Vector2 _mountOffset;
         private string _linkPoint;
+        private bool _ownedByMount;
         internal bool _actorDriven;
 
         public T2DSceneObject() { _collision.SceneObject = this; }
@@ -100,6 +101,7 @@ namespace GarageGames.Torque.T2D
             _mount = mountee;
             _mountOffset = offset;
             _linkPoint = linkPoint;
+            _ownedByMount = ownedByMount;
             mountee._mounted.Add(this);
             UpdateMount();
             return true;
@@ -184,8 +186,12 @@ namespace GarageGames.Torque.T2D
                 o.Collision.InstallImage(Collision.Images[i]);
         }
 
+        /// <summary>Objects mounted here with ownedByMount go with it.</summary>
         internal override void _OnUnregister()
         {
+            foreach (T2DSceneObject obj in _mounted.ToArray())
+                if (obj._ownedByMount)
+                    TorqueObjectDatabase.Instance.Unregister(obj);
             Dismount();
             base._OnUnregister();
         }
@@ -229,12 +235,15 @@ namespace GarageGames.Torque.T2D
 
         public int FinalFrame { get { return _animationData == null ? 0 : _animationData.FrameCount - 1; } }
 
+        /// <summary>A null animation stops the current one and keeps it on the sprite.</summary>
         public void PlayAnimation(T2DAnimationData data)
         {
+            _playing = data != null;
+            if (data == null)
+                return;
             _animationData = data;
             CurrentFrame = 0;
             _frameTime = 0.0f;
-            _playing = data != null;
         }
 
         public void SetAnimationFrame(uint frame)

@@ -26,7 +26,7 @@ namespace BelraDor.Tests
             level.AddRange(new TorqueObject[] { redReferee, Fixtures.Player("Red", -100), Fixtures.Player("Blue", 100) });
             Game game = Bombs.Start(level.ToArray());
             T2DSceneObject referee = Find("Referee");
-            T2DSceneObject bomb = Bombs.Load(referee);
+            T2DSceneObject bomb = Bombs.Load(referee), redBomb = Bombs.Load(redReferee);
             Assert.False(bomb.Visible);
             Assert.True(game.Players.All(c => ((MBBaseController)c).MovementLock));
 
@@ -36,7 +36,7 @@ namespace BelraDor.Tests
             TestGame.Run(0.2f);
             Assert.Equal(0, referee.Position.X);
             Assert.False(Locked(game));
-            Assert.False(redReferee.IsRegistered);
+            Assert.False(redReferee.IsRegistered || redBomb.IsRegistered);
 
             Thread.Sleep(1000);
             TestGame.Run(Bombs.Frame);

@@ -210,6 +210,7 @@ namespace BelraDor.Tests
                 Fixtures.Land(players[2], head);
                 Assert.True(P(players[2]).OnGround);
                 Fight.Tick(10);
+                Assert.NotEqual("special", Fight.State(players[0]));
                 Fight.Tap(0, Fight.B);
                 Assert.True(me.ShieldInFront);
                 Assert.False(me.HeadShield.PlatformEnabled);
