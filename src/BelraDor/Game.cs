@@ -220,7 +220,7 @@ namespace BelraDor
         protected override void Update(GameTime gameTime)
         {
             base.Update(gameTime);
-            totalTime += gameTime.ElapsedGameTime.Milliseconds;
+            totalTime += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             if (Packages.MBTimerMgr.Active())
             {
                 Packages.MBTimerMgr.Update();

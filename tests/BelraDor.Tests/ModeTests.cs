@@ -176,6 +176,8 @@ namespace BelraDor.Tests
                 Assert.Equal(7, BaseOf(bases[0]).BaseHP);
                 Assert.False(robot.Alive);
                 Assert.Equal(0, enemy.EnemyManager.Instance.CurrentEnemyCounter);
+                robot.Actor.Collide(bases[0], new Vector2(-1, 0));
+                Assert.Equal(0, enemy.EnemyManager.Instance.CurrentEnemyCounter);
                 Assert.Equal(0, invasion.GetTeamScore("Red"));
 
                 SpawnRobot(game).Die(1000, players[0]);
@@ -256,6 +258,11 @@ namespace BelraDor.Tests
             try
             {
                 BelraDor.Enemy.MBBaseEnemy robot = SpawnRobot(game);
+                for (int tick = 0; tick < 2; tick++)
+                {
+                    TestGame.Run(1.0f / 60.0f);
+                    Assert.Equal("fall", robot.AnimationManager.CurrentState.StateName);
+                }
                 T2DSceneObject floor = Fixtures.Floor(0, robot.Actor.Position.Y + 10);
                 TorqueObjectDatabase.Instance.Register(floor);
                 Fixtures.Land(robot.Actor, floor);

@@ -119,6 +119,7 @@ namespace BelraDor.Tests
                 Fight.Take(0, Fight.Y, axe, players[0]);
                 Assert.Equal(1, me.PlayerType);
                 mate.Health = 2;
+                mate.SpawnAnim = Fixtures.Anim("mateSpawn");
                 Fight.Tap(1, Fight.X);
                 Fight.Tick(30);
                 Assert.False(mate.Alive);
@@ -138,6 +139,7 @@ namespace BelraDor.Tests
                 TestGame.Run(0.05f);
                 Assert.True(mate.Alive);
                 Assert.Equal(-100f, players[1].Position.X);
+                Assert.Equal("dead", mate.CurrentState.StateName);
                 Assert.False(me.Alive);
                 Assert.True(TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("ReaperHead").Visible);
                 Fight.Tick(60);

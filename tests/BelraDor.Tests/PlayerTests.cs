@@ -207,9 +207,11 @@ namespace BelraDor.Tests
             MBBasePlayer p = P(me);
             try
             {
+                p.MoveSpeed = new Vector2(0, 20);
                 Fight.Stick(0, 0.5f, 0);
                 Fight.Tick(2);
                 Assert.Equal(32.5f, me.Physics.VelocityX);
+                Assert.Equal(20f, p.MoveSpeed.Y);
                 Fight.Stick(0, 0.5f, -1);
                 Fight.Hold(0, Fight.A);
                 Fight.Tick(2);

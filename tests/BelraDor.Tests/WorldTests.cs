@@ -51,7 +51,10 @@ namespace BelraDor.Tests
                 ModeTests.Fire(scroll);
                 Assert.Equal("estroy the other teams ca", blimp.Marquee.Text);
 
+                T2DSceneCamera camera = BelraDor.GUI.CameraMgr.GetCamera(0);
+                camera.Position = new Vector2(0, -100);
                 TestGame.Run(0.3f);
+                Assert.Equal((airship.Position.Y + 18.5f - camera.SceneMin.Y) * 720 / camera.Extent.Y, blimp.Marquee.Position.Y, 3);
                 Assert.InRange(airship.Position.X, -99, -50);
                 Assert.False(airship.FlipX);
                 Assert.True(blimp.Marquee.Visible);

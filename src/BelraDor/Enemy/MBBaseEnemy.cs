@@ -179,9 +179,9 @@ namespace BelraDor.Enemy
                     ladder.Enabled = true;
                 }
             }
-            // Touching an invasion base always kills the enemy, with the base as the source. That
+            // Touching an invasion base kills a living enemy, with the base as the source. That
             // skips the team score branch in _die, since the base is not a player object.
-            if (theirObject.TestObjectType(PlatformerData.InvasionBaseObjectType))
+            if (theirObject.TestObjectType(PlatformerData.InvasionBaseObjectType) && _alive)
             {
                 //do damage
                 _die(100, theirObject);
@@ -222,6 +222,10 @@ namespace BelraDor.Enemy
         #region Protected Methods
         protected override void _die(float damage, T2DSceneObject sourceObject)
         {
+            // An enemy that is already dead neither counts nor scores again.
+            if (!_alive)
+                return;
+
             // Leaving the roster and lowering the counter happen before base._die so the roster is
             // already updated whatever the base death logic triggers. In other modes the enemy
             // stays listed.
@@ -229,8 +233,6 @@ namespace BelraDor.Enemy
             {
                 //check to see if we are dead and remove ourselves from this count if we are...
                 enemy.EnemyManager.Instance.EnemyList.Remove(this);
-                // The counter and the list are changed together, so an enemy dying twice lowers
-                // the counter twice while Remove does nothing the second time.
                 enemy.EnemyManager.Instance.CurrentEnemyCounter -= 1;
             }
 
@@ -671,8 +673,12 @@ namespace BelraDor.Enemy
                         return "climbIdle";
                     }
 
-                    // Falling never checks the ground, so any frame in this state moves straight
-                    // to run or idle unless dead, attacking or climbing.
+                    // The fall plays on until the enemy lands.
+                    if (curAnimState._actorComponent._onGround == false)
+                    {
+                        return null;
+                    }
+
                     if (curAnimState._actorComponent._moveLeft == true || curAnimState._actorComponent._moveRight == true)
                     {
                         return "run";
@@ -775,6 +781,11 @@ namespace BelraDor.Enemy
                         }
 
                         return "climbIdle";
+                    }
+
+                    if (curAnimState._actorComponent._onGround == false)
+                    {
+                        return null;
                     }
 
                     if (curAnimState._actorComponent._moveLeft == true || curAnimState._actorComponent._moveRight == true)

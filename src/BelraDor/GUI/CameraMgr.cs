@@ -85,11 +85,13 @@ namespace BelraDor.GUI
             _cameraList.Add(i_Cam);
         }
         /// <summary>
-        /// Only the references are removed; the cameras stay registered and their scene views
-        /// remain.
+        /// The cameras are deleted with their references; their scene views go with the play
+        /// screen that the next level replaces.
         /// </summary>
         public static void CleanCameraList()
         {
+            foreach (T2DSceneCamera cam in _cameraList)
+                cam.MarkForDelete = true;
             _cameraList.Clear();
         }
 

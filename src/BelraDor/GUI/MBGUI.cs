@@ -271,7 +271,7 @@ namespace BelraDor.GUI
             // Example: with SceneMin.X of -50, SceneMax.X of 50 and a width of 1280, the scale is
             // 12.8, so a world X of 0 maps to 50 * 12.8 = 640.
             float posX = worldPos.X - activeCam.SceneMin.X;
-            float posY = activeCam.SceneMax.Y + worldPos.Y;
+            float posY = worldPos.Y - activeCam.SceneMin.Y;
 
             return new Vector2(posX * scaleX, posY * scaleY);
         }

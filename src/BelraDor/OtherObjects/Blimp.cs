@@ -249,6 +249,7 @@ namespace BelraDor.OtherObjects
         protected void updateScore(Vector2 pos)
         {
             pos = GUI.MBGUI.Instance.ConvertToScreenSpace(pos, CameraMgr.GetCamera(1));
+            _teamScore.Position = pos;
             if (_sceneObject.Name == "RedBlimp")
             {
                 _teamScore.Text = "" + InvasionGame.Instance.GetTeamScore("Red");

@@ -10,17 +10,16 @@ namespace BelraDor.Platforms
     public class FloatingPlatform : OneWayPlatformComponent
     {
         /// <summary>
-        /// Right edge is the left edge plus the full width, so this assumes Position is the left
-        /// edge of the platform.
+        /// Position is the centre of the platform, so each edge is half the width away.
         /// </summary>
         public float getRightEdgeCoordinates()
         {
-            return SceneObject.Position.X + SceneObject.Size.X;
+            return SceneObject.Position.X + SceneObject.Size.X / 2;
         }
 
         public float getLeftEdgeCoordinates()
         {
-            return SceneObject.Position.X;
+            return SceneObject.Position.X - SceneObject.Size.X / 2;
         }
 
         protected override bool _OnRegister(TorqueObject owner)

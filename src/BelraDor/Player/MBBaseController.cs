@@ -156,8 +156,7 @@ namespace BelraDor.Player
 
     public virtual void StartHeartBeat()
     {
-      // Does nothing if a heartbeat was ever started, even after StopHeartBeat, because the timer
-      // is never cleared.
+      // Does nothing while a heartbeat is running.
       if (_heartBeatTimer != null)
         return;
 
@@ -181,6 +180,7 @@ namespace BelraDor.Player
       if (_heartBeatTimer != null)
       {
         _heartBeatTimer.StopTimer();
+        _heartBeatTimer = null;
       }
     }
 
@@ -248,10 +248,10 @@ namespace BelraDor.Player
             // Assign Proper Animation
             curPlayer.UpdateHealthState();
 
-            // One player who cannot move ends the whole tick, so no stick, button or
+            // One player who cannot move ends the tick's input, so no stick, button or
             // pad-connection handling happens this tick.
             if (!curPlayer.CanMove)
-              return;
+              goto stopHeartBeat;
           }
 
           // The left stick takes priority. The right stick is read only when the left X is exactly
@@ -418,6 +418,7 @@ namespace BelraDor.Player
       }
 
       // The heartbeat is stopped on game over or reset even when movement is locked.
+      stopHeartBeat:
       if (Game.Instance.CurrentMode != null)
       {
         if (Game.Instance.CurrentMode.GameOver)
@@ -675,10 +676,11 @@ namespace BelraDor.Player
         if (curPlayer.OnGround)
         {
           // Ground speed scales with how far the stick is tilted. Example: stick X -0.5 with
-          // MaxMoveSpeed 55 gives -27.5. In the air the existing speed is kept.
+          // MaxMoveSpeed 55 gives -27.5; the vertical speed is kept. In the air the existing
+          // speed is kept.
           curPlayer.MoveSpeed = new Vector2(
             _moveThreshold * curPlayer.MaxMoveSpeed, 
-            _moveThreshold * curPlayer.MoveSpeed.Y); 
+            curPlayer.MoveSpeed.Y); 
         }     
        
         curPlayer.MoveRight();
@@ -696,7 +698,7 @@ namespace BelraDor.Player
         {
           curPlayer.MoveSpeed = new Vector2(
             _moveThreshold * curPlayer.MaxMoveSpeed, 
-            _moveThreshold * curPlayer.MoveSpeed.Y); 
+            curPlayer.MoveSpeed.Y); 
         }        
  
         curPlayer.MoveLeft();

@@ -839,9 +839,8 @@ namespace BelraDor.Player
         }
 
         /// <summary>
-        /// Grabs the first player within _grabRange found in the controllers' mover lists, then
-        /// GrabPlayer refuses further grabs. This player's own mover is also in the list and is
-        /// within range.
+        /// Grabs the first other player within _grabRange found in the controllers' mover lists,
+        /// then GrabPlayer refuses further grabs.
         /// </summary>
         public virtual void CheckGrabPlayer() //This acts as both a KickPlayer and a Throw
         {
@@ -854,7 +853,7 @@ namespace BelraDor.Player
                 {
       
                     float theDistance = Vector2.Distance(_curPlayer._actor.Position, _actor.Position);
-                    if (theDistance <= _grabRange)
+                    if (theDistance <= _grabRange && _curPlayer != this)
                     {
                         GrabPlayer(_curPlayer.Actor);
                     } 
@@ -1901,9 +1900,10 @@ namespace BelraDor.Player
             
             
             
-            // Runs on every path, so collisions and the player object type are restored even when
-            // the reaper carries the body.
-            _respawnAnimFinished();
+            // While the reaper carries the body, collisions and the player object type are restored
+            // here; a respawn in place restores them when its spawn animation ends.
+            if (!_spawning)
+                _respawnAnimFinished();
         }
 
         /// <summary>Starts an annonymous timer.</summary>
