@@ -94,9 +94,9 @@ namespace EnvEffects
             if ((int)tornadoObject.Position.Y == curPoint)
             {
                 _curPoint++;
-                // The index wraps to 0 once it reaches Count-1. With 3 waypoints the visiting
-                // order is 0, 1, 0, 1, ...
-                if (_curPoint >= DestinationPoints.Count-1)
+                // The index wraps to 0 after the last waypoint. With 3 waypoints the visiting
+                // order is 0, 1, 2, 0, ...
+                if (_curPoint >= DestinationPoints.Count)
                 {
                     _curPoint = 0;
                 }
@@ -290,8 +290,11 @@ namespace EnvEffects
             }
             // Translucency and colour blending are enabled for the fade driven through
             // VisibilityLevel.
-            material.IsTranslucent = true;
-            material.IsColorBlended = true;
+            if (material != null)
+            {
+                material.IsTranslucent = true;
+                material.IsColorBlended = true;
+            }
 
             _setupTornado();
             _setupTimer();

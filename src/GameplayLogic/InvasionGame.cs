@@ -12,7 +12,7 @@ namespace GameplayLogic
 
     /// <summary>
     /// Invasion mode: ends the match when a team's non-neutral bunker is destroyed or a team's
-    /// score reaches exactly the win value; also tallies bases by controlling team each tick.
+    /// score reaches the win value; also tallies bases by controlling team each tick.
     /// </summary>
     internal class InvasionGame : BaseGame, ITickObject
     {
@@ -162,8 +162,8 @@ namespace GameplayLogic
                 case "Yellow":
                     return _controlledBasesYellow;
                 default:
-                    // Unknown colors report 1 controlled base, not 0, unlike GetTeamScore.
-                    return 1;
+                    // Unknown colors control no bases.
+                    return 0;
             }
         }
 
@@ -179,23 +179,22 @@ namespace GameplayLogic
             {
                 if (b.Destroyed && (b.BaseTeam != "Neutral"))
                 {
-                    // The win image is shown only once; any bunker other than Red's counts as a
-                    // Red win, including Green and Yellow bunkers.
+                    // The win image is shown only once; a Red bunker is a Blue win and a Blue
+                    // bunker a Red win.
                     if (!_gameOver)
                     {
                         if (b.BaseTeam == "Red")
                         {
                             MBGUI.Instance.toggleBlueWinImage(true);
                         }
-                        else
+                        else if (b.BaseTeam == "Blue")
                         {
                             MBGUI.Instance.toggleRedWinImage(true);
                         }
                     }
                 
                     Console.WriteLine(b.BaseTeam + " teams bunker has been destroyed.");
-                    // EndGame is called on every tick a destroyed bunker is seen while the game is
-                    // not yet over.
+                    // EndGame ends the game at the first destroyed bunker; later calls do nothing.
                     EndGame();
                 }
 
@@ -229,7 +228,7 @@ namespace GameplayLogic
                     {
                         MBGUI.Instance.toggleRedWinImage(true);
                     }
-                    else
+                    else if (_blueScore >= _winByTotalScoreValue)
                     {
                         MBGUI.Instance.toggleBlueWinImage(true);
                     }
@@ -251,9 +250,13 @@ namespace GameplayLogic
 
         protected override void EndGame()
         {
+            // A second end in the same tick finds the game over and the enemy manager gone.
+            if (_gameOver)
+                return;
+
             base.EndGame();
-            // eManager is set to null after spawning is turned off, so a later startSpawn call
-            // would throw.
+            // The start timer is stopped with the spawns, since startSpawn needs eManager.
+            gameStartTimer.StopTimer();
             eManager.SetSpawnInterval(3000);
             eManager.SpawnOff();
             eManager = null;

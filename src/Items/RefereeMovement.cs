@@ -47,6 +47,7 @@ namespace Items
 
             //Default Variables;
             _speed = 3.0f;
+            _vertSpeed = 3.0f;
             // Arrival tolerance in units; at 3 units per tick an exact match may be skipped, so a
             // window within 2 of the target also counts.
             _adjustment = 2.0f;
@@ -150,7 +151,7 @@ namespace Items
                 Vector2 tsPos = tsObj.Position;
 
                 //Positional Math!
-                tsPos.Y += _vertDirection * _speed;
+                tsPos.Y += _vertDirection * _vertSpeed;
 
                 //Set the object at the new position
                 tsObj.Position = tsPos;

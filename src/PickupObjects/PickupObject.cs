@@ -480,6 +480,7 @@ namespace PickupObjects
 		/// </summary>
 		void ExplodeTimer_Elapsed()
 		{
+			ExplodeTicker.StopTimer();
 			this.ResolveDrop(this);
 			this.Explode(30);
 		}
@@ -625,6 +626,8 @@ namespace PickupObjects
 			puObj.Info = base.Info;
 			puObj.InAirAnim = this.InAirAnim;
 			puObj.ExplodeAnim = this.ExplodeAnim;
+			puObj.SpawnAnim = this.SpawnAnim;
+			puObj.RollingAnim = this.RollingAnim;
 			puObj.Strength = this.Strength;
 			puObj.ExplosionSize = this.ExplosionSize;
 			puObj.Gravity = base.Gravity;

@@ -84,7 +84,7 @@ namespace PickupObjects
 			
 			// The sideways speed matches the holder's speed, with its sign set by dir. For
 			// example, a holder speed of -200 with dir -1 gives -200.
-			_inheritedVelocity = new Vector2(dir * (float)Math.Abs(HolderObject.MoveSpeed.X/1.0f));
+			_inheritedVelocity = new Vector2(dir * (float)Math.Abs(HolderObject.MoveSpeed.X/1.0f), 0f);
 			
 			_onGround = false;
 			_isHeld = false;

@@ -134,6 +134,8 @@ namespace SeasonObjects
 
         protected override void _OnUnregister()
         {
+            _waveBank.Dispose();
+            _soundBank.Dispose();
             base._OnUnregister();
         }
 

@@ -510,15 +510,15 @@ namespace StructureObjects
 
             if (CapturePosition == 0)
             {
-                if (BaseTeam == "Red")
+                if (ControlingTeam == "Red")
                 {
                     _flagAnim.SetAnimationFrame(4);
                 }
-                if (BaseTeam == "Blue")
+                if (ControlingTeam == "Blue")
                 {
                     _flagAnim.SetAnimationFrame(9);
                 }
-                if (BaseTeam == "Neutral")
+                if (ControlingTeam == "Neutral")
                 {
                     _flagAnim.SetAnimationFrame(14);
                 }

@@ -132,8 +132,8 @@ namespace enemy
         }
 
         /// <summary>
-        /// Blocks the object's width plus 50 on each side: position 100 and width 20 block X from
-        /// 50 to 170.
+        /// Blocks the object's width plus 50 on each side of its centre: position 100 and width 20
+        /// block X from 40 to 160.
         /// </summary>
         public void SetupBounds(T2DSceneObject curObject)
         {
@@ -141,8 +141,8 @@ namespace enemy
             float bounds = 50;
             
             
-            float minBounds = curObject.Position.X - bounds;
-            float maxBounds = (curObject.Position.X + curObject.Size.X) + bounds;
+            float minBounds = (curObject.Position.X - curObject.Size.X / 2) - bounds;
+            float maxBounds = (curObject.Position.X + curObject.Size.X / 2) + bounds;
 
             newBounds.setBounds(minBounds, maxBounds);
 

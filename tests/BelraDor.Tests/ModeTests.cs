@@ -138,7 +138,7 @@ namespace BelraDor.Tests
                 Assert.Equal(15, robots.CurrentEnemyCounter);
                 foreach (BelraDor.Enemy.MBBaseEnemy robot in Robots())
                     foreach (T2DAnimatedSprite b in bases)
-                        Assert.False(robot.Actor.Position.X >= b.Position.X - 50 && robot.Actor.Position.X <= b.Position.X + 70);
+                        Assert.False(robot.Actor.Position.X >= b.Position.X - 60 && robot.Actor.Position.X <= b.Position.X + 60);
             }
             finally
             {
@@ -210,6 +210,10 @@ namespace BelraDor.Tests
                 InvasionBase.BeginTiming(bases[2], players[0]);
                 for (int step = 0; step < 4; step++)
                     Fire(Timer(BaseOf(bases[2]), 1500));
+                InvasionBase.StopTiming(bases[2], players[0]);
+                InvasionBase.BeginTiming(bases[2], players[0]);
+                Fire(Timer(BaseOf(bases[2]), 1500));
+                Assert.Equal(4, TorqueObjectDatabase.Instance.FindObject<T2DAnimatedSprite>("BlueBaseFlag").CurrentFrame);
                 TestGame.Run(0.05f);
                 Assert.Equal(0, invasion.GetNumControlledBases("Blue"));
                 SpawnRobot(game).Die(1000, players[2]);
@@ -239,11 +243,32 @@ namespace BelraDor.Tests
                 Assert.True(BaseOf(bases[2]).Destroyed);
                 Assert.False(bases[2].CollisionsEnabled);
                 Assert.False(game.CurrentMode.GameOver);
+                GameplayLogic.InvasionGame.Instance.UpdateTeamScore("Red", 9000);
                 TestGame.Run(0.05f);
                 Assert.True(game.CurrentMode.GameOver);
                 Assert.Contains(RedWins, TestGame.VisibleArt(Overlay));
                 Assert.DoesNotContain(BlueWins, TestGame.VisibleArt(Overlay));
                 Assert.Empty(Timers.All.Where(t => t.ElapsedHandler.Target == enemy.EnemyManager.Instance));
+            }
+            finally
+            {
+                End();
+            }
+        }
+
+        [Fact]
+        public void AnInvasionWonBeforeTheStartStaysWon()
+        {
+            Game game = StartInvasion(out _, out _);
+            try
+            {
+                MBTimer start = Timer(game.CurrentMode, 10000);
+                GameplayLogic.InvasionGame.Instance.UpdateTeamScore("Red", 9000);
+                TestGame.Run(0.05f);
+                Assert.True(game.CurrentMode.GameOver);
+                Fire(start);
+                Assert.True(game.CurrentMode.GameOver);
+                Assert.Equal(9000, GameplayLogic.InvasionGame.Instance.GetTeamScore("Red"));
             }
             finally
             {

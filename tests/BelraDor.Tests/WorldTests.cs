@@ -221,7 +221,9 @@ namespace BelraDor.Tests
         [Fact]
         public void EveryFortyFiveSecondsOneOfFivePicksBringsATornadoOrAMeteorShower()
         {
-            StartMatch(out _, Template("TornadoTemplate", "EnvEffects.TornadoObject"));
+            T2DSceneObject tornadoTemplate = new T2DSceneObject { Name = "TornadoTemplate", IsTemplate = true };
+            tornadoTemplate.Components.Add(new EnvEffects.TornadoObject());
+            StartMatch(out _, tornadoTemplate);
             try
             {
                 MBTimer chaos = ModeTests.Timer(EnvEffects.EnvEffectsManager.Instance, 45000);
