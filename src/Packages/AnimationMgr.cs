@@ -6,6 +6,7 @@ using GarageGames.Torque.Materials;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using BelraDor.Player;
+using MBConfig;
 
 namespace Packages
 {
@@ -21,17 +22,15 @@ namespace Packages
         /// </summary>
         public static void AssignAnimation(MBBasePlayer i_CurPlayer)
         {
-            int i_PlayerType = i_CurPlayer.PlayerType;
-
-            switch (i_PlayerType)
+            switch (i_CurPlayer.PlayerType)
             {
-                case 0://base
+                case ConfigGame.classBase:
                     BaseAnimation(i_CurPlayer);
                     break;
-                case 1://heavy
+                case ConfigGame.classHeavy:
                     HeavyAnimation(i_CurPlayer);
                     break;
-                case 2://defender
+                case ConfigGame.classDefender:
                     DefenderAnimation(i_CurPlayer);
                     break;
             }

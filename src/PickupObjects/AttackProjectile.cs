@@ -21,7 +21,7 @@ namespace PickupObjects
     class AttackProjectile : ProjectileObject
     {
         /// <summary>
-        /// Modification to collisions to make Cleavers collide with only actors, not with terrain 
+        /// Modification to collisions so that Cleavers resolve collisions with platforms only
         /// </summary>
         /// <param name="ourObject"></param>
         /// <param name="theirObject"></param>
@@ -103,7 +103,6 @@ namespace PickupObjects
             _airAccel *= 5.0f;
             _groundDecel /= 3.0f;
 
-            _jumpDown = false;
             _canRoll = false;
             _allowRespawn = true;
             // Captured after the base registration so these reflect the values in place at

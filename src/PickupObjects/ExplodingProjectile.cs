@@ -91,7 +91,6 @@ namespace PickupObjects
             // travels far and slides on landing.
             _airAccel *= 5;
             _groundDecel /= 3.0f;
-            _jumpDown = false;
             _canRoll = false;
             _allowRespawn = true;
             _explodeRadius = 40;

@@ -20,7 +20,7 @@ namespace PickupObjects
         {
             base.ObjectCollected(i_Collector);
 
-            MBBasePlayer collector = i_Collector.Components.FindComponent<MBBasePlayer>() as MBBasePlayer;
+            MBBasePlayer collector = i_Collector.Components.FindComponent<MBBasePlayer>();
 
             // Non-player collectors get the base pickup behavior only, with no flag state or
             // animation change.
@@ -48,7 +48,7 @@ namespace PickupObjects
         {
             base.ResolveDrop(HolderObject);
 
-            MBBasePlayer owner = HolderObject.Actor.Components.FindComponent<MBBasePlayer>() as MBBasePlayer;
+            MBBasePlayer owner = HolderObject.Actor.Components.FindComponent<MBBasePlayer>();
 
             if (owner == null)
                 return;

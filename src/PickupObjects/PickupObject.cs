@@ -113,8 +113,8 @@ namespace PickupObjects
 			
 			// The offset places the item above the collector's centre. Flip is inherited so the
 			// item faces the way the holder faces.
-			Vector2 i_Position = new Vector2(0,-0.9f);
-			_actor.Mount(i_Collector, "", i_Position, 0, false);
+			Vector2 mountOffset = new Vector2(0,-0.9f);
+			_actor.Mount(i_Collector, "", mountOffset, 0, false);
 			_actor.InheritMountFlip = true;
 			
 			FSM.Instance.SetState(_animationManager, "idle");
@@ -539,7 +539,7 @@ namespace PickupObjects
             
 			// Items that carry a FlagObject keep their current position. Other items move to the
 			// next bomb spawn point.
-			if (((TorqueObject)base.SceneObject).Components.FindComponent<FlagObject>() == null) 
+			if (base.SceneObject.Components.FindComponent<FlagObject>() == null) 
 			{
 				
 				Vector2 pt = Game.Instance.respawnMgr.getNextBombSpawnPoint();
@@ -576,7 +576,7 @@ namespace PickupObjects
 		{
 			_spawning = false;
 			_actor.CollisionsEnabled = true;
-			((TorqueObject)_actor).SetObjectType(PlatformerData.PlayerObjectType, true);
+			_actor.SetObjectType(PlatformerData.PlayerObjectType, true);
 		}
 		
 		protected override void _registerPhysicsStates()
@@ -602,7 +602,7 @@ namespace PickupObjects
             if (!base._OnRegister(owner))
                 return false;
             Game.Instance.PickupObjects.Add(this);
-            ((TorqueObject)SceneObject).SetObjectType(PlatformerData.PickupObjectType, true);
+            SceneObject.SetObjectType(PlatformerData.PickupObjectType, true);
             this.SceneObject.Physics.ProcessCollisionsAtRest = true;
             _originalSize = _actor.Size;
             _originalGravity = _gravity;
@@ -635,7 +635,7 @@ namespace PickupObjects
 			puObj.LastHitColor = this.LastHitColor;
 		}
 		
-        // If derived from puActorOnGroundState, it *must* restore member data from a clone of a puActorOnGroundState
+        // If derived from PuObjectOnGroundState, it *must* restore member data from a clone of a PuObjectOnGroundState
         // in the Copy function.
         protected class PuObjectOnGroundState : ActorComponent.OnGroundState
         {
@@ -656,7 +656,7 @@ namespace PickupObjects
         }
 
         // This class takes over when the player has left the ground (e.g. jumped) and is in the air.
-        // If derived from puActorInAirState, it *must* restore member data from a clone of a puActorInAirState
+        // If derived from PuObjectInAirState, it *must* restore member data from a clone of a PuObjectInAirState
         // in the Copy function.
         protected class PuObjectInAirState : ActorComponent.InAirState
         {
@@ -670,7 +670,7 @@ namespace PickupObjects
         }
 
 
-        // If derived from puActorDeadState, it *must* restore member data from a clone of a puActorDeadState
+        // If derived from PuObjectDeadState, it *must* restore member data from a clone of a PuObjectDeadState
         // in the Copy function.
         protected class PuObjectDeadState : ActorComponent.DeadState
         {
@@ -1022,22 +1022,22 @@ namespace PickupObjects
 		                    	if (pAnim._actorComponent._lastCollidedWith == "Castle") 
 		                    	{
 			                    	// reset ref in his corner
-									TorqueObject tbomb = Items.ItemSpawnManager.Instance.getSpawnPoint("Referee");
-									Items.RefereeMovement ref1 = tbomb.Components.FindComponent<Items.RefereeMovement>();
+									TorqueObject refereeObject = Items.ItemSpawnManager.Instance.getSpawnPoint("Referee");
+									Items.RefereeMovement referee = refereeObject.Components.FindComponent<Items.RefereeMovement>();
 									
 									if (pAnim._actorComponent._lastHitColor == "Red") 
 									{
-										ref1.WarpTo("RefWarpBlue");
+										referee.WarpTo("RefWarpBlue");
 										
-										ref1.ChooseDirection();
-										ref1.MoveTo("RefWarpRed");
+										referee.ChooseDirection();
+										referee.MoveTo("RefWarpRed");
 									}
 									else 
 									{
-										ref1.WarpTo("RefWarpRed");
+										referee.WarpTo("RefWarpRed");
 										
-										ref1.ChooseDirection();
-										ref1.MoveTo("RefWarpBlue");
+										referee.ChooseDirection();
+										referee.MoveTo("RefWarpBlue");
 									}
 									Items.ItemSpawnManager.Instance.ForceSpawn("TossBomb", "Referee", false);
 		                    	}

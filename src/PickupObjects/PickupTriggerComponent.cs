@@ -4,14 +4,13 @@ using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
 using BelraDor.Player;
+using MBConfig;
 
 namespace PickupObjects
 {
     [TorqueXmlSchemaType]
     public class PickupTriggerComponent : DirectionalTriggerComponent
     {
-        private enum PlayerType { PlayerControlled }
-
         protected override void _onEnter(T2DSceneObject ourObject, T2DSceneObject theirObject, T2DCollisionInfo info)
         {
             base._onEnter(ourObject, theirObject, info);
@@ -21,11 +20,10 @@ namespace PickupObjects
             PickupObject pickup = ourObject.Components.FindComponent<PickupObject>();
 
             if (player == null || pickup == null) return;
-            int setting = player.PlayerType;
 
-            // Only player-controlled players pick up general objects, and only when neither side
+            // Only base-class players pick up general objects, and only when neither side
             // is already holding one.
-            if (setting == (int)PlayerType.PlayerControlled)
+            if (player.PlayerType == ConfigGame.classBase)
             {
                 if (player.HoldingObject || pickup.IsHeld) { return; }
 

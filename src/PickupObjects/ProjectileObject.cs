@@ -32,7 +32,7 @@ namespace PickupObjects
             base.ResolveDrop(HolderObject);
 
             float horzThreshold = 0; float vertThreshold = 0;
-            MBBasePlayer actorController = ((TorqueObject)HolderObject.Actor).Components.FindComponent<MBBasePlayer>();
+            MBBasePlayer actorController = HolderObject.Actor.Components.FindComponent<MBBasePlayer>();
             if (actorController != null)
             {
                 horzThreshold = actorController.HorizontalThreshold;

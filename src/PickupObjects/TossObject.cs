@@ -58,10 +58,10 @@ namespace PickupObjects
 				{
 					System.Random rnd = new System.Random((int)DateTime.Now.Ticks);
 
-					// return random number of 0 or 1
-					int ret = rnd.Next(0,2);
+					// random 0 or 1
+					int coin = rnd.Next(0,2);
 					
-					if (ret > 0)
+					if (coin > 0)
 					{
 						_tossedRight = true;
 					}
@@ -84,7 +84,7 @@ namespace PickupObjects
 			
 			// The sideways speed matches the holder's speed, with its sign set by dir. For
 			// example, a holder speed of -200 with dir -1 gives -200.
-			_inheritedVelocity = new Vector2(dir * (float)Math.Abs(HolderObject.MoveSpeed.X/1.0f), 0f);
+			_inheritedVelocity = new Vector2(dir * Math.Abs(HolderObject.MoveSpeed.X), 0f);
 			
 			_onGround = false;
 			_isHeld = false;
@@ -97,8 +97,8 @@ namespace PickupObjects
 			_canRoll = true;
 			// This runs after base registration, so the original gravity saved there is the value
 			// before halving, and respawn restores the full gravity.
-			_airAccel = (float)(_airAccel/2f);
-			_gravity = (float)(_gravity/2f);
+			_airAccel = _airAccel/2f;
+			_gravity = _gravity/2f;
 		}
 		
 		protected override bool _OnRegister(TorqueObject owner)

@@ -50,14 +50,12 @@ namespace PickupObjects
             _isWeapon = true;
             _jumpDown = false;
             _canRoll = false;
-            _airAccel = _airAccel;
-            _gravity = _gravity;
         }
 
         protected override void _dismountObject()
         {
             base.SceneObject.Dismount();
-            // Lifted 10 units up on dismount, presumably so it clears the holder; position is
+            // Lifted 10 units up on dismount so it clears the holder; position is
             // warped, not moved.
             base.SceneObject.WarpToPosition(new Vector2(base.SceneObject.Position.X, base.SceneObject.Position.Y - 10), 0f);
         }

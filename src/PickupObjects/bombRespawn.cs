@@ -16,11 +16,11 @@ namespace PickupObjects
         /// <summary>
         /// Starts as a placeholder and is replaced by the owner at registration.
         /// </summary>
-        private T2DSceneObject _emptyObject;
+        private T2DSceneObject _spawnPoint;
 
         public bombRespawn()
         {
-            _emptyObject = new T2DSceneObject();
+            _spawnPoint = new T2DSceneObject();
         }
 
         public T2DSceneObject SceneObject
@@ -74,11 +74,11 @@ namespace PickupObjects
                 return false;
             }
 
-            _emptyObject = owner as T2DSceneObject;
+            _spawnPoint = owner as T2DSceneObject;
 
             // Every registered owner becomes a bomb spawn position; nothing removes it on
             // unregister, so the list keeps it.
-            respawnManager.Instance._bombPositions.Add(_emptyObject);
+            respawnManager.Instance._bombPositions.Add(_spawnPoint);
 
             return true;
         }

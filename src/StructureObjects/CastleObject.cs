@@ -75,11 +75,11 @@ namespace StructureObjects
                 // and sends its players back to base.
                 if (BelraDor.Game.Instance.Lockable == true)
                 {
-                    foreach (TorqueObject i in BelraDor.Game.Instance.Players)
+                    foreach (TorqueObject playerObject in BelraDor.Game.Instance.Players)
                     {
-                        BelraDor.Player.MBBaseController thePlayer = i as BelraDor.Player.MBBaseController;
-                        thePlayer.MovementLock = true;
-                        foreach (BelraDor.Player.MBBasePlayer curPlayer in thePlayer.Movers)
+                        BelraDor.Player.MBBaseController controller = playerObject as BelraDor.Player.MBBaseController;
+                        controller.MovementLock = true;
+                        foreach (BelraDor.Player.MBBasePlayer curPlayer in controller.Movers)
                         {
                             float distance = Math.Abs(_sceneObject.Position.X - curPlayer.SceneObject.Position.X);
                             // Players with more than 3 health, or more than 40 units away in X
@@ -93,10 +93,10 @@ namespace StructureObjects
                                     Items.ReaperMovement curReaper = reaperObj.Components.FindComponent<Items.ReaperMovement>();
                                     // A player already within 50 units of their respawn X is
                                     // warped directly; farther ones are carried by their reaper.
-                                    float playerLocation = 50;
+                                    float respawnSlack = 50;
 
                                     // Put player back at base.
-                                    if (curPlayer.SceneObject.Position.X < curPlayer.RespawnPosition.X - playerLocation || curPlayer.SceneObject.Position.X > curPlayer.RespawnPosition.X + playerLocation)
+                                    if (curPlayer.SceneObject.Position.X < curPlayer.RespawnPosition.X - respawnSlack || curPlayer.SceneObject.Position.X > curPlayer.RespawnPosition.X + respawnSlack)
                                     {
                                         curReaper.SetVDirection(1);
                                         curReaper.WarpToX(curPlayer.SceneObject.Position);
@@ -109,17 +109,17 @@ namespace StructureObjects
                                         // to base with the distance going round the arena's ends.
                                         if (curPlayer.TeamColor == "Red")
                                         {
-                                            float tempfloat = curPlayer.SceneObject.Position.X - curPlayer.RespawnPosition.X;
-                                            if (tempfloat > 0)
+                                            float distFromBase = curPlayer.SceneObject.Position.X - curPlayer.RespawnPosition.X;
+                                            if (distFromBase > 0)
                                             {
-                                                float IwishGoingForward = Math.Abs(tempfloat);
+                                                float directDistance = Math.Abs(distFromBase);
                                                 float leftPart = Math.Abs(ArenaPlatform.Arena.ArenaStart - curPlayer.RespawnPosition.X);
                                                 float rightPart = Math.Abs(curPlayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
                                                 // Example: start 0, end 1000, respawn 100, player
                                                 // 700. Straight back is 600, round the ends is 100 +
                                                 // 300 = 400, so 1 is used.
-                                                float fullcircleforward = rightPart + leftPart;
-                                                if (IwishGoingForward < fullcircleforward)
+                                                float aroundDistance = rightPart + leftPart;
+                                                if (directDistance < aroundDistance)
                                                 {
                                                     curReaper.SetDirection(-1);
                                                 }
@@ -130,11 +130,11 @@ namespace StructureObjects
                                             }
                                             else
                                             {
-                                                float IwishGoingBackward = Math.Abs(tempfloat);
+                                                float directDistance = Math.Abs(distFromBase);
                                                 float leftPart = Math.Abs(ArenaPlatform.Arena.ArenaEnd - curPlayer.RespawnPosition.X);
                                                 float rightPart = Math.Abs(curPlayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
-                                                float fullcirclebackward = rightPart + leftPart;
-                                                if (fullcirclebackward < IwishGoingBackward)
+                                                float aroundDistance = rightPart + leftPart;
+                                                if (aroundDistance < directDistance)
                                                 {
                                                     curReaper.SetDirection(-1);
                                                 }
@@ -150,11 +150,11 @@ namespace StructureObjects
                                             float distancemoved = curPlayer.SceneObject.Position.X - curPlayer.RespawnPosition.X;
                                             if (distancemoved > 0)
                                             {
-                                                float IwishGoingForward = Math.Abs(distancemoved);
+                                                float directDistance = Math.Abs(distancemoved);
                                                 float leftPart = Math.Abs(ArenaPlatform.Arena.ArenaStart - curPlayer.RespawnPosition.X);
                                                 float rightPart = Math.Abs(curPlayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
-                                                float fullcircleforward = rightPart + leftPart;
-                                                if (IwishGoingForward < fullcircleforward)
+                                                float aroundDistance = rightPart + leftPart;
+                                                if (directDistance < aroundDistance)
                                                 {
                                                     curReaper.SetDirection(-1);
                                                 }
@@ -165,11 +165,11 @@ namespace StructureObjects
                                             }
                                             else
                                             {
-                                                float IwishGoingBackward = Math.Abs(distancemoved);
+                                                float directDistance = Math.Abs(distancemoved);
                                                 float leftPart = Math.Abs(ArenaPlatform.Arena.ArenaEnd - curPlayer.RespawnPosition.X);
                                                 float rightPart = Math.Abs(curPlayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
-                                                float fullcirclebackward = rightPart + leftPart;
-                                                if (fullcirclebackward < IwishGoingBackward)
+                                                float aroundDistance = rightPart + leftPart;
+                                                if (aroundDistance < directDistance)
                                                 {
                                                     curReaper.SetDirection(-1);
                                                 }

@@ -73,7 +73,7 @@ namespace StructureObjects
         }
         #endregion
         
-        #region //Public Access Members
+        #region Public Access Members
         public string CastleTeam { set { _castleTeam = value; } get { return _castleTeam; } }
         public int CastleID { set { _castleID = value; } get { return _castleID; } }
 
@@ -216,7 +216,7 @@ namespace StructureObjects
                                             float distFromBase = mbplayer.SceneObject.Position.X - mbplayer.RespawnPosition.X;
                                             if (distFromBase > 0)
                                             {
-                                                //If it's over halfway to the otherida, we give two options, front or back,
+                                                //If it's over halfway to the other side, we give two options, front or back,
                                                 //  whichever is shorter, so we don't have the issue where they are right next
                                                 //  to a wall thats at the cap but respawn the long way away from them...we 
                                                 //  respawn in the same direction they are moving away from the base.
@@ -228,9 +228,9 @@ namespace StructureObjects
                                                 // and around 100 + 100 = 200, so the reaper faces
                                                 // right.
                                                 float _absdistFront = System.Math.Abs(ArenaPlatform.Arena.ArenaStart - mbplayer.RespawnPosition.X);
-                                                float _absWrongtFront = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
+                                                float _absdistPlayerToEnd = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
                                                 
-                                                float total_Front = _absdistFront + _absWrongtFront;
+                                                float total_Front = _absdistFront + _absdistPlayerToEnd;
                                                 if (_absdistCP < total_Front)
                                                 {
                                                     // Face Left
@@ -244,15 +244,15 @@ namespace StructureObjects
                                             }
                                             else
                                             {
-                                                //If it's over halfway to the otherida, we give two options, front or back,
+                                                //If it's over halfway to the other side, we give two options, front or back,
                                                 //  whichever is shorter, so we don't have the issue where they are right next
                                                 //  to a wall thats at the cap but respawn the long way away from them...we 
                                                 //  respawn in the same direction they are moving away from the base.
                                                 float _absdistCP = System.Math.Abs(distFromBase);
                                                 float _absdistBack = System.Math.Abs(ArenaPlatform.Arena.ArenaEnd - mbplayer.RespawnPosition.X);
-                                                float _absWrongtBack = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
+                                                float _absdistPlayerToStart = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
 
-                                                float total_Back = _absdistBack + _absWrongtBack;
+                                                float total_Back = _absdistBack + _absdistPlayerToStart;
                                                 if (total_Back < _absdistCP)
                                                 {
                                                     // Face Left
@@ -270,15 +270,15 @@ namespace StructureObjects
                                             float distFromBase = mbplayer.SceneObject.Position.X - mbplayer.RespawnPosition.X;
                                             if (distFromBase > 0)
                                             {
-                                                //If it's over halfway to the otherida, we give two options, front or back,
+                                                //If it's over halfway to the other side, we give two options, front or back,
                                                 //  whichever is shorter, so we don't have the issue where they are right next
                                                 //  to a wall thats at the cap but respawn the long way away from them...we 
                                                 //  respawn in the same direction they are moving away from the base.
                                                 float _absdistCP = System.Math.Abs(distFromBase);
                                                 float _absdistFront = System.Math.Abs(ArenaPlatform.Arena.ArenaStart - mbplayer.RespawnPosition.X);
-                                                float _absWrongtFront = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
+                                                float _absdistPlayerToEnd = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
 
-                                                float total_Front = _absdistFront + _absWrongtFront;
+                                                float total_Front = _absdistFront + _absdistPlayerToEnd;
                                                 if (_absdistCP < total_Front)
                                                 {
                                                     // Face Left
@@ -292,15 +292,15 @@ namespace StructureObjects
                                             }
                                             else
                                             {
-                                                //If it's over halfway to the otherida, we give two options, front or back,
+                                                //If it's over halfway to the other side, we give two options, front or back,
                                                 //  whichever is shorter, so we don't have the issue where they are right next
                                                 //  to a wall thats at the cap but respawn the long way away from them...we 
                                                 //  respawn in the same direction they are moving away from the base.
                                                 float _absdistCP = System.Math.Abs(distFromBase);
                                                 float _absdistBack = System.Math.Abs(ArenaPlatform.Arena.ArenaEnd - mbplayer.RespawnPosition.X);
-                                                float _absWrongtBack = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
+                                                float _absdistPlayerToStart = System.Math.Abs(mbplayer.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
 
-                                                float total_Back = _absdistBack + _absWrongtBack;
+                                                float total_Back = _absdistBack + _absdistPlayerToStart;
                                                 if (total_Back < _absdistCP)
                                                 {
                                                     // Face Left

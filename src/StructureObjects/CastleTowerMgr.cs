@@ -53,9 +53,9 @@ namespace StructureObjects
 
             // Example: middle tower at X 400 and bomb at 430 gives 30, which counts as on target;
             // a bomb at 460 gives 60 and misses.
-            float XcalcValue = Math.Abs(castleTargets[(int)TowerID.e_Middle].Actor.Position.X - i_BombPositionX);
+            float distanceFromMiddleX = Math.Abs(castleTargets[(int)TowerID.e_Middle].Actor.Position.X - i_BombPositionX);
 
-            if (XcalcValue < 50)
+            if (distanceFromMiddleX < 50)
             {
                 return true;
             }
@@ -136,7 +136,7 @@ namespace StructureObjects
 
             // Health is read once before any damage, so each branch decides from the value the
             // tower had when the hit arrived.
-            float i_CastlePieceValue = castleTowers[i_CastleID].Health;
+            float towerHealth = castleTowers[i_CastleID].Health;
 
             switch (i_CastleID)
             {
@@ -144,7 +144,7 @@ namespace StructureObjects
                     {
                         // Above 1 health, a direct hit takes 2 from this tower and 1 from its
                         // single neighbour; a cascaded call does nothing here.
-                        if (i_CastlePieceValue > 1)
+                        if (towerHealth > 1)
                         {
                             if (i_HitTower)
                             {
@@ -153,7 +153,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 1)
+                        else if (towerHealth == 1)
                         {
                             castleTowers[i_CastleID].TakeDamage(1);
                             AssessDamage((int)TowerID.e_MidLeft, i_CastleTeam, false);
@@ -162,7 +162,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 0)
+                        else if (towerHealth == 0)
                         {
                             castleTowers[(int)TowerID.e_MidLeft].TakeDamage(1);
                         }
@@ -172,7 +172,7 @@ namespace StructureObjects
                 // MidLeft at full health also takes 1 from FarLeft and 1 from Middle.
                 case (int)TowerID.e_MidLeft:
                     {
-                        if (i_CastlePieceValue > 1)
+                        if (towerHealth > 1)
                         {
                             if (i_HitTower)
                             {
@@ -182,7 +182,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 1)
+                        else if (towerHealth == 1)
                         {
                             castleTowers[i_CastleID].TakeDamage(1);
                             // The cascade goes to the outer neighbour first and to the inner one
@@ -200,7 +200,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 0)
+                        else if (towerHealth == 0)
                         {
                             // A destroyed inner tower passes its damage to the first neighbour
                             // still standing, outer first; with both down the damage is lost.
@@ -217,7 +217,7 @@ namespace StructureObjects
                     }
                 case (int)TowerID.e_Middle:
                     {
-                        if (i_CastlePieceValue > 1)
+                        if (towerHealth > 1)
                         {
                             if (i_HitTower)
                             {
@@ -227,7 +227,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 1)
+                        else if (towerHealth == 1)
                         {
                             castleTowers[i_CastleID].TakeDamage(1);
                             // The middle tower cascades to the left before the right, so left-side
@@ -245,7 +245,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 0)
+                        else if (towerHealth == 0)
                         {
                             if (castleTowers[(int)TowerID.e_MidLeft].Health > 0)
                             {
@@ -260,7 +260,7 @@ namespace StructureObjects
                     }
                 case (int)TowerID.e_MidRight:
                     {
-                        if (i_CastlePieceValue > 1)
+                        if (towerHealth > 1)
                         {
                             if (i_HitTower)
                             {
@@ -270,7 +270,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 1)
+                        else if (towerHealth == 1)
                         {
                             castleTowers[i_CastleID].TakeDamage(1);
                             if (castleTowers[(int)TowerID.e_FarRight].Health > 0)
@@ -286,7 +286,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 0)
+                        else if (towerHealth == 0)
                         {
                             if (castleTowers[(int)TowerID.e_FarRight].Health > 0)
                             {
@@ -301,7 +301,7 @@ namespace StructureObjects
                     }
                 case (int)TowerID.e_FarRight:
                     {
-                        if (i_CastlePieceValue > 1)
+                        if (towerHealth > 1)
                         {
                             if (i_HitTower)
                             {
@@ -310,7 +310,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 1)
+                        else if (towerHealth == 1)
                         {
                             castleTowers[i_CastleID].TakeDamage(1);
                             AssessDamage((int)TowerID.e_MidRight, i_CastleTeam, false);
@@ -319,7 +319,7 @@ namespace StructureObjects
                                 castleTowers[i_CastleID].ResetPlayers();
                             }
                         }
-                        else if (i_CastlePieceValue == 0)
+                        else if (towerHealth == 0)
                         {
                             castleTowers[(int)TowerID.e_MidRight].TakeDamage(1);
                         }

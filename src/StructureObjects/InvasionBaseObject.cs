@@ -323,7 +323,7 @@ namespace StructureObjects
         }
         #endregion
 
-        #region //Public Access Members
+        #region Public Access Members
         public bool CanBeDestroyed { set { _canBeDestroyed = value; } get { return _canBeDestroyed; } }
         public bool Destroyed { set { _destroyed = value; } get { return _destroyed; } }
         public bool Capturable { set { _capturable = value; } get { return _capturable; } }

@@ -138,11 +138,11 @@ namespace enemy
         public void SetupBounds(T2DSceneObject curObject)
         {
             BaseCoord newBounds = new BaseCoord();            
-            float bounds = 50;
+            float margin = 50;
             
             
-            float minBounds = (curObject.Position.X - curObject.Size.X / 2) - bounds;
-            float maxBounds = (curObject.Position.X + curObject.Size.X / 2) + bounds;
+            float minBounds = (curObject.Position.X - curObject.Size.X / 2) - margin;
+            float maxBounds = (curObject.Position.X + curObject.Size.X / 2) + margin;
 
             newBounds.setBounds(minBounds, maxBounds);
 
