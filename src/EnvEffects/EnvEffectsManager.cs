@@ -22,9 +22,9 @@ namespace EnvEffects
     class EnvEffectsManager : TorqueComponent
     {
 
-        #region New Enums
+        #region Enums
 
-        private enum ChaosTyoe
+        private enum ChaosType
         {
             e_Calm,
             e_Tornado,
@@ -34,7 +34,7 @@ namespace EnvEffects
             e_NumEffects
         };
 
-        #endregion New Enums
+        #endregion Enums
 
         #region Private Members
         private static EnvEffectsManager _envEffectsManager;
@@ -47,8 +47,8 @@ namespace EnvEffects
         const int EETornado = 1;
         const int EEHighWind = 2;
         const int EELowGrav = 3;
-        const int EESpawnLeft = 1;
-        const int EESpawnRight = 2;
+        const int EESpawnTornado = 1;
+        const int EESpawnMeteorShower = 2;
 
         int EECount = 3;
 
@@ -116,7 +116,7 @@ namespace EnvEffects
             {
                 // Values 0 to 4 are drawn; only 1 (tornado) and 2 (meteor shower) start anything,
                 // so about three draws in five leave things unchanged.
-                int currentEnvEffect = TorqueUtil.GetFastRandomInt(0, 5);
+                int currentEnvEffect = TorqueUtil.GetFastRandomInt(0, (int)ChaosType.e_NumEffects);
                 generateEnvEffect(currentEnvEffect);
             }
         }
@@ -163,11 +163,11 @@ namespace EnvEffects
         {
             switch (CurrentEnvEffect)
             {
-                case EESpawnLeft:
+                case EESpawnTornado:
                     CreateTornado();
                     break;
 
-                case EESpawnRight:
+                case EESpawnMeteorShower:
                     StartMeteorShower();
                     break;
 
@@ -204,20 +204,20 @@ namespace EnvEffects
 
         private void LowGravity()
         {
-            foreach (MBBaseController mbbp in Game.Instance.Players)
+            foreach (MBBaseController controller in Game.Instance.Players)
             {
-                    foreach (MBBasePlayer p in mbbp.Movers)
+                    foreach (MBBasePlayer player in controller.Movers)
                     {
                         // Because _gravSet is never set to true here, each player overwrites
                         // _baseGravity, so ResetGravity restores every player to the gravity of
                         // the last player seen.
                         if (!_gravSet)
                         {
-                            _baseGravity = p.Gravity;
+                            _baseGravity = player.Gravity;
                         }
                         // Lowers gravity by 2 for each call; ToggleLowGravity alternates calls
                         // with ResetGravity, so it does not stack.
-                        p.Gravity = p.Gravity - 2.0f;
+                        player.Gravity = player.Gravity - 2.0f;
 
                     }
             }
@@ -226,11 +226,11 @@ namespace EnvEffects
 
         private void ResetGravity()
         {
-            foreach (MBBaseController mbbp in Game.Instance.Players)
+            foreach (MBBaseController controller in Game.Instance.Players)
             {
-                foreach (MBBasePlayer p in mbbp.Movers)
+                foreach (MBBasePlayer player in controller.Movers)
                 {
-                    p.Gravity = _baseGravity;
+                    player.Gravity = _baseGravity;
                 }
             }
             // ResetGravity assumes LowGravity ran first; otherwise _baseGravity is 0 and every

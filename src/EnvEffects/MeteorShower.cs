@@ -251,15 +251,15 @@ namespace EnvEffects
         /// </summary>
         public static void StartShower()
         {
-            int max = 20;
-            int min = 40;
-            int maxTime = 100;
-            int minTime = 600;
-            float sec = TorqueUtil.GetFastRandomInt(maxTime, minTime);
+            int minCount = 20;
+            int maxCount = 40;
+            int minInterval = 100;
+            int maxInterval = 600;
+            float spawnInterval = TorqueUtil.GetFastRandomInt(minInterval, maxInterval);
 
-            sm_MeteorCount= TorqueUtil.GetFastRandomInt(max, min);
+            sm_MeteorCount= TorqueUtil.GetFastRandomInt(minCount, maxCount);
             sm_SpawnTimer = new MBTimer();
-            sm_SpawnTimer.TimeInterval = (long)sec;
+            sm_SpawnTimer.TimeInterval = (long)spawnInterval;
             sm_SpawnTimer.ElapsedHandler = sm_SpawnTimer_Elapsed;
             sm_SpawnTimer.StartTimer();
 

@@ -73,25 +73,25 @@ namespace EnvEffects
 
             // Vertical movement heads for the current waypoint at a third of _speed, while X
             // always advances by _speedX.
-            int curPoint = DestinationPoints[_curPoint];
+            int targetY = DestinationPoints[_curPoint];
 
-            if ((int)tornadoObject.Position.Y < curPoint)
+            if ((int)tornadoObject.Position.Y < targetY)
             {
                 tornadoObject.Position = new Vector2(tornadoObject.Position.X + _speedX, tornadoObject.Position.Y + _speed / 3);
                 // Capping Y at the waypoint keeps the step from overshooting it, so the arrival
                 // test below can match.
                 tornadoObject.Position = new Vector2(tornadoObject.Position.X,
-                        MathHelper.Clamp(tornadoObject.Position.Y, tornadoObject.Position.Y - 1, curPoint));
+                        MathHelper.Clamp(tornadoObject.Position.Y, tornadoObject.Position.Y - 1, targetY));
             }
-            else if ((int)tornadoObject.Position.Y > curPoint)
+            else if ((int)tornadoObject.Position.Y > targetY)
             {
                 tornadoObject.Position = new Vector2(tornadoObject.Position.X + _speedX, tornadoObject.Position.Y - _speed / 3);
                 tornadoObject.Position = new Vector2(tornadoObject.Position.X,
-                        MathHelper.Clamp(tornadoObject.Position.Y, curPoint, tornadoObject.Position.Y));
+                        MathHelper.Clamp(tornadoObject.Position.Y, targetY, tornadoObject.Position.Y));
             }
 
             // Arrival is judged on Y truncated to int.
-            if ((int)tornadoObject.Position.Y == curPoint)
+            if ((int)tornadoObject.Position.Y == targetY)
             {
                 _curPoint++;
                 // The index wraps to 0 after the last waypoint. With 3 waypoints the visiting
@@ -106,7 +106,7 @@ namespace EnvEffects
             // takes about 100 ticks before the owner is marked for deletion.
             if (_killTornado)
             {
-                tornadoObject.VisibilityLevel -= 0.01f;
+                tornadoObject.VisibilityLevel -= _fadeSpeed;
                 if (tornadoObject.VisibilityLevel <= 0)
                 {
                     _remove();

@@ -119,54 +119,50 @@ namespace GameplayLogic
         {
             // Spawns whichever of the two pickups spawnFirstWeapon did not choose, using the
             // cleaverFirst flag it set.
-            string cleaver = "";
+            string pickupName = "";
             if(cleaverFirst)
-                cleaver = "shieldTest1";
+                pickupName = "shieldTest1";
             else
-                cleaver = "cleaverTest1";
+                pickupName = "cleaverTest1";
 
-            T2DSceneObject pickupTemplate = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject(cleaver);
-            T2DSceneObject pickupCopy = new T2DSceneObject();
-            pickupCopy = pickupTemplate.Clone() as T2DSceneObject;
+            T2DSceneObject pickupTemplate = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject(pickupName);
+            T2DSceneObject pickupCopy = pickupTemplate.Clone() as T2DSceneObject;
             if (pickupCopy != null)
             {
                 // Spawn x is random across -350 to 350 at a fixed height of -150.
                 float x = TorqueUtil.GetFastRandomFloat(-350, 350);
                 
                 TorqueObjectDatabase.Instance.Register(pickupCopy);
-                Vector2 spawnpoint = new Vector2((float)x, -150.0f);
-                pickupCopy.Position = spawnpoint;
+                pickupCopy.Position = new Vector2(x, -150.0f);
             }
         }
         private void spawnFirstWeapon()
         {
-            string cleaver = "";
+            string pickupName = "";
 
             // The upper bound is exclusive, so this yields 1 or 2, giving an even choice between
             // cleaver and shield.
             int wpnSwitch = TorqueUtil.GetFastRandomInt(1, 3);
             if(wpnSwitch == 2)
             {
-                cleaver = "cleaverTest1";
+                pickupName = "cleaverTest1";
                 // Remembered so spawnSecondWeapon spawns the other weapon.
                 cleaverFirst = true;
             }
             else
             {
-                cleaver = "shieldTest1";
+                pickupName = "shieldTest1";
                 cleaverFirst = false;
             }
 
-            T2DSceneObject pickupTemplate = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject(cleaver);
-            T2DSceneObject pickupCopy = new T2DSceneObject();
-            pickupCopy = pickupTemplate.Clone() as T2DSceneObject;
+            T2DSceneObject pickupTemplate = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject(pickupName);
+            T2DSceneObject pickupCopy = pickupTemplate.Clone() as T2DSceneObject;
             WeaponPickup wpPickup = pickupCopy.Components.FindComponent<WeaponPickup>();
             if (pickupCopy != null)
             {
                 float x = TorqueUtil.GetFastRandomFloat(-350, 350);
                 TorqueObjectDatabase.Instance.Register(pickupCopy);
-                Vector2 spawnpoint = new Vector2((float)x, -150.0f);
-                pickupCopy.Position = spawnpoint;
+                pickupCopy.Position = new Vector2(x, -150.0f);
             }
         }
 

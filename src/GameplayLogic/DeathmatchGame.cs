@@ -37,7 +37,7 @@ namespace GameplayLogic
             BelraDor.GUI.MBGUI.Instance.ResetGUI();
         }
 
-        #region BaseGame ITickObject Members
+        #region ITickObject Members
 
         public virtual void ProcessTick(Move move, float elapsed)
         {

@@ -19,7 +19,7 @@ namespace GameplayLogic
         private static InvasionGame _invasionGame;
         private List<InvasionBaseObject> _Bases = new List<InvasionBaseObject>();
         private Random random = new Random();
-        private bool setUP;
+        private bool _basesSetUp;
         protected int _controlledBasesRed;
         protected int _controlledBasesBlue;
         protected int _controlledBasesGreen;
@@ -73,7 +73,7 @@ namespace GameplayLogic
         public virtual void ProcessTick(Move move, float elapsed)
         {
 
-            if (!setUP)
+            if (!_basesSetUp)
             {
                 foreach (InvasionBaseObject b in Bases)
                 {
@@ -100,7 +100,7 @@ namespace GameplayLogic
                         b.Actor.Collision.CollidesWith += GarageGames.Torque.PlatformerFramework.PlatformerData.EnemyObjectType;
                     }
                 }
-                setUP = true;
+                _basesSetUp = true;
             }
 
             // Once the game is over, base counts and scores stop updating, but the setup block
@@ -282,11 +282,10 @@ namespace GameplayLogic
             // Stopped here so the handler runs only once even if the timer repeats.
             gameStartTimer.StopTimer();
 
-            int reset = 0;
-            _greenScore = reset;
-            _yellowScore = reset;
-            _blueScore = reset;
-            _redScore = reset;
+            _greenScore = 0;
+            _yellowScore = 0;
+            _blueScore = 0;
+            _redScore = 0;
         }
     }
 }

@@ -73,8 +73,8 @@ namespace Items
         /// </summary>
         public T2DSceneObject getRandomSpawnPoint()
         {
-            int sp = _random.Next(_spawnPositions.Count);
-            return _spawnPositions[sp];
+            int index = _random.Next(_spawnPositions.Count);
+            return _spawnPositions[index];
         }
 
         public T2DSceneObject getSpawnPoint(string LocName ) {
@@ -148,9 +148,8 @@ namespace Items
             T2DSceneObject SpawnPoint = getSpawnPoint("Stork");
             if (SpawnPoint != null) {
                 ItemSpawnPoint itemSpawnPoint = SpawnPoint.Components.FindComponent<ItemSpawnPoint>();
-                bool HasMount = itemSpawnPoint.HasMount;
 
-                if (!HasMount)
+                if (!itemSpawnPoint.HasMount)
                 {
                     // Only 1 and 2 have cases; any other roll spawns nothing.
                     Int32 ItemType = _random.Next(1, _numSpawnItems);

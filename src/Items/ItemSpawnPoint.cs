@@ -25,8 +25,8 @@ namespace Items
         private MBTimer _leaveTimer;
 
         private int _interval;
-        private int _inrvlMin;
-        private int _inrvlMax;
+        private int _intervalMin;
+        private int _intervalMax;
 
         Random _random;
 
@@ -50,7 +50,7 @@ namespace Items
 
         public void SpawnProjectileBomb(T2DSceneObject spawnPoint, bool startDropTimer)
         {
-            T2DSceneObject projectile = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject(("ProjectileBomb"));
+            T2DSceneObject projectile = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject("ProjectileBomb");
             // Clones the named template so each drop is its own registered object; a missing
             // template throws here.
             T2DSceneObject clone = projectile.Clone() as T2DSceneObject;
@@ -69,13 +69,12 @@ namespace Items
 
         public void SpawnTossBomb(T2DSceneObject spawnPoint, bool startDropTimer)
         {
-            T2DSceneObject explodeToss = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject(("TossBomb"));
-            T2DSceneObject clone = new T2DSceneObject();
-            clone = explodeToss.Clone() as T2DSceneObject;
+            T2DSceneObject template = (T2DSceneObject)TorqueObjectDatabase.Instance.FindObject("TossBomb");
+            T2DSceneObject clone = template.Clone() as T2DSceneObject;
             TorqueObjectDatabase.Instance.Register(clone);
 
-            ExplodeTossObject exploToss = clone.Components.FindComponent<ExplodeTossObject>();
-            exploToss.AllowRespawn = false;
+            ExplodeTossObject tossComp = clone.Components.FindComponent<ExplodeTossObject>();
+            tossComp.AllowRespawn = false;
 
             // Every cloned toss bomb gets the same name, so lookups by name find only one of them.
             clone.Name = "TossBombCP";
@@ -109,7 +108,7 @@ namespace Items
                 _dropTimer.ResetTimer();
                 _leaveTimer.ResetTimer();
                 // Random.Next excludes the upper bound, so the delay is 4000 to 7999 ms.
-                _interval = _random.Next(_inrvlMin, _inrvlMax);
+                _interval = _random.Next(_intervalMin, _intervalMax);
                 _dropTimer.TimeInterval = _interval;
                 _dropTimer.StartTimer();
             }
@@ -147,7 +146,7 @@ namespace Items
         {
             _dropTimer.ResetTimer();
             _leaveTimer.ResetTimer();
-            _interval = _random.Next(_inrvlMin, _inrvlMax);
+            _interval = _random.Next(_intervalMin, _intervalMax);
             _dropTimer.TimeInterval = _interval;
             _dropTimer.StartTimer();
         }
@@ -207,14 +206,14 @@ namespace Items
                 return false;
 
             _spawnPoint = owner as T2DSceneObject;
-            _spm = this.Owner.Components.FindComponent<SpawnPointMovement>() as SpawnPointMovement;
-            _refm = this.Owner.Components.FindComponent<RefereeMovement>() as RefereeMovement;
+            _spm = this.Owner.Components.FindComponent<SpawnPointMovement>();
+            _refm = this.Owner.Components.FindComponent<RefereeMovement>();
             _hasMount = false;
             _mountedObj = null;
             _random = new Random();
 
-            _inrvlMin = 4000;
-            _inrvlMax = 8000;
+            _intervalMin = 4000;
+            _intervalMax = 8000;
             _interval = 8000;
             _setupTimer();
 
@@ -223,18 +222,18 @@ namespace Items
             if (owner.Name == "Stork" && Game.Instance.GetActiveGameMode == "Castle Bomb")
             {
                 // make it random
-                int ran = _random.Next(0, 781);
-                if(ran > 390)
+                int startX = _random.Next(0, 781);
+                if(startX > 390)
                 {
-                    ran -= 390;
-                    ran *= -1;
+                    startX -= 390;
+                    startX *= -1;
                 }
                 
 
 
                 Vector2 pos = SceneObject.Position;
 
-                pos.X = ran;
+                pos.X = startX;
                 SceneObject.Position = pos;
             }
 

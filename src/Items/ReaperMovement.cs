@@ -131,8 +131,8 @@ namespace Items
                         if (_hasMount)
                         {
                             _mountedObj.Dismount();
-                            MBBasePlayer mp = _mountedObj.Components.FindComponent<MBBasePlayer>() as MBBasePlayer;
-                            mp.Gravity = _originalGrav;
+                            MBBasePlayer player = _mountedObj.Components.FindComponent<MBBasePlayer>();
+                            player.Gravity = _originalGrav;
                             _mountedObj  = null;
                             _hasMount = false;
                         }
@@ -165,8 +165,6 @@ namespace Items
                 // Arrives when Y lies within 4 units of the target; a vertical speed of 5 can
                 // still step over this 7-unit window.
                 if ((int)pos.Y == (int)_moveTo.Y || 
-                    ((int)pos.Y == (int)_moveTo.Y) ||
-                    ((int)pos.Y > _moveTo.Y - _adjustment && (int)pos.Y < _moveTo.Y + _adjustment) ||
                     ((int)pos.Y > _moveTo.Y - _adjustment && (int)pos.Y < _moveTo.Y + _adjustment))
                 {
                     _movingVert = false;

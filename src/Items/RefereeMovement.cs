@@ -130,10 +130,10 @@ namespace Items
                     foreach (TorqueObject p in Game.Instance.Players)
                     {
                         // Assumes every entry in Players is an MBBaseController.
-                        MBBaseController mbbp = p as MBBaseController;
-                        mbbp.MovementLock = false;
-                        foreach (MBBasePlayer m in mbbp.Movers)
-                            m.EnableMovement();
+                        MBBaseController controller = p as MBBaseController;
+                        controller.MovementLock = false;
+                        foreach (MBBasePlayer mover in controller.Movers)
+                            mover.EnableMovement();
                         
                     }
 

@@ -48,7 +48,7 @@ namespace MBEffects
         /// again through the shockwave shader. The x and y parameters are not used; the source
         /// point is fixed at (0.5, 0.4).
         /// </summary>
-        public static void LoadDistortion(float x, float y)
+        public static void DrawDistortion(float x, float y)
         {
             BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(_renderTarget);
             BelraDor.Game.Instance.GraphicsDevice.SetRenderTarget(null);

@@ -45,11 +45,11 @@ namespace SeasonObjects
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
-            SnowComponent ss = obj as SnowComponent;
+            SnowComponent snow = obj as SnowComponent;
 
-            ss.SnowFallSpeed = SnowFallSpeed;
-            ss.SnowFallAngle = SnowFallAngle;
-            ss.SwitchOn = SwitchOn;
+            snow.SnowFallSpeed = SnowFallSpeed;
+            snow.SnowFallAngle = SnowFallAngle;
+            snow.SwitchOn = SwitchOn;
         }
 
         protected override bool _OnRegister(TorqueObject owner)
