@@ -27,10 +27,10 @@ namespace BelraDor
     class Game : TorqueGame
     {
         private static TorqueGame _game;
-        #region Characteristics
+        #region Random
         private Random _random;
         #endregion
-        #region Equality x.x
+        #region Singleton
         public static Game Instance { get { return _game as Game; } }
         #endregion
         #region Member Data
@@ -452,8 +452,6 @@ namespace BelraDor
             //Full Height
             int screenHeight = Instance.GraphicsDeviceManager.PreferredBackBufferHeight;
 
-            DepthFormat depthFormat = Instance.GraphicsDeviceManager.PreferredDepthStencilFormat;
-
             GUIBitmapStyle bitmapStyle = new GUIBitmapStyle();
             bitmapStyle.Bitmap = "data\\images\\GUI\\Overlay.png";
             _GameOverlay = new GUIBitmap();
@@ -499,11 +497,11 @@ namespace BelraDor
 
         public void StopControllerVibration()
         {
-            foreach (TorqueObject i in Players)
+            foreach (TorqueObject playerObject in Players)
             {
                 // Every entry in Players is taken to be an MBBaseController.
-                Player.MBBaseController thePlayer = i as Player.MBBaseController;
-                thePlayer.StopVibration();
+                Player.MBBaseController controller = playerObject as Player.MBBaseController;
+                controller.StopVibration();
             }
         }
         public void LoadObjectives()
@@ -536,13 +534,13 @@ namespace BelraDor
         /// </summary>
         private bool _checkLock()
         {
-            TorqueBase _ref = TorqueObjectDatabase.Instance.FindObject("Referee");
-            if (_ref != null)
+            TorqueBase referee = TorqueObjectDatabase.Instance.FindObject("Referee");
+            if (referee != null)
             {
-                foreach (TorqueObject i in _players)
+                foreach (TorqueObject playerObject in _players)
                 {
-                    BelraDor.Player.MBBaseController thePlayer = i as BelraDor.Player.MBBaseController;
-                    thePlayer.MovementLock = true;
+                    BelraDor.Player.MBBaseController controller = playerObject as BelraDor.Player.MBBaseController;
+                    controller.MovementLock = true;
                 }
                 return true;
             }

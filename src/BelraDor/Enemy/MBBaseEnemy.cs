@@ -241,17 +241,17 @@ namespace BelraDor.Enemy
             // _pointValue 100 award 300.
             if (Game.Instance.GetActiveGameMode == "Invasion" && sourceObject.TestObjectType(PlatformerData.PlayerObjectType))
             {
-                Player.MBBasePlayer player_p = sourceObject.Components.FindComponent<Player.MBBasePlayer>();
+                Player.MBBasePlayer player = sourceObject.Components.FindComponent<Player.MBBasePlayer>();
 
-                string color1 = player_p.TeamColor;
-                int numbases = GameplayLogic.InvasionGame.Instance.GetNumControlledBases(color1);
+                string teamColor = player.TeamColor;
+                int numbases = GameplayLogic.InvasionGame.Instance.GetNumControlledBases(teamColor);
                 // A team holding no bases still earns the base value, because zero would make the
                 // product 0. With 0 bases and _pointValue 100 the award is 100.
                 if (numbases == 0)
                 {
                     numbases = 1;
                 }
-                GameplayLogic.InvasionGame.Instance.UpdateTeamScore(color1, numbases * _pointValue);
+                GameplayLogic.InvasionGame.Instance.UpdateTeamScore(teamColor, numbases * _pointValue);
             }
 
             base._die(damage, sourceObject);
@@ -333,10 +333,10 @@ namespace BelraDor.Enemy
             _maxVelocity = new Vector2(40.0f, 20.0f);
 
             //sets up if you go right or left upon spawing
-            float goRight = TorqueUtil.GetFastRandomFloat(-1.0f, 1.0f);
+            float directionRoll = TorqueUtil.GetFastRandomFloat(-1.0f, 1.0f);
             // The random value falls in [-1, 1], so each side is chosen about half the time. A
             // negative roll means the enemy goes right with the sprite unflipped.
-            if (goRight < 0)
+            if (directionRoll < 0)
             {
                 _goRight = true;
                 _actor.FlipX = false;
@@ -415,9 +415,6 @@ namespace BelraDor.Enemy
                 base.UpdatePhysics(actor, elapsed);
 
                 ArenaPlatform.Arena.checkArenaLoop(actor.SceneObject);
-
-
-                MBBaseEnemy curEnemy = actor as MBBaseEnemy;
             }
         }
 
@@ -428,33 +425,33 @@ namespace BelraDor.Enemy
             {
                 ArenaPlatform.Arena.checkArenaLoop(actor.SceneObject);
 
-                MBBaseEnemy curPlayer = actor as MBBaseEnemy;
-                if (curPlayer == null)
+                MBBaseEnemy curEnemy = actor as MBBaseEnemy;
+                if (curEnemy == null)
                     return;
                 // While spawning, the enemy is held still and respawn is not considered.
-                if (curPlayer._spawning == true)
+                if (curEnemy._spawning == true)
                 {
-                    curPlayer._actor.Physics.Velocity = Vector2.Zero;
+                    curEnemy._actor.Physics.Velocity = Vector2.Zero;
                     return;
                 }
 
                 // Respawns only once the sprite is hidden and lives remain. Otherwise it falls
                 // straight down under gravity.
-                if (curPlayer.AnimatedSprite.Visible == false && curPlayer.Lives > 0)
+                if (curEnemy.AnimatedSprite.Visible == false && curEnemy.Lives > 0)
                 {
-                    curPlayer._respawn();
+                    curEnemy._respawn();
                 }
-                curPlayer._actor.Physics.VelocityX = 0;
-                curPlayer._actor.Physics.VelocityY += actor.Gravity * elapsed;
+                curEnemy._actor.Physics.VelocityX = 0;
+                curEnemy._actor.Physics.VelocityY += actor.Gravity * elapsed;
 
             }
 
             public override string Execute(IFSMObject obj)
             {
-                MBBaseEnemy curPlayer = obj as MBBaseEnemy;
+                MBBaseEnemy curEnemy = obj as MBBaseEnemy;
                 // Leaves the dead state for air once alive and done spawning; physics then picks
                 // ground or air.
-                if (curPlayer.Alive && curPlayer._spawning == false)
+                if (curEnemy.Alive && curEnemy._spawning == false)
                     return "inAir";
                 else
                     return null;

@@ -25,7 +25,7 @@ namespace BelraDor.Enemy
             _cur_time = 0;
         }
         
-        #region ITickCallback Members
+        #region ITickObject Members
         public void ProcessTick(Move move, float elapsed)
         {
             foreach (MBBaseEnemy enemy in Movers)

@@ -69,12 +69,6 @@ namespace BelraDor.GUI
             GUIStyle guiScreenStyle = new GUIStyle();
             guiScreenStyle.IsOpaque = false;
 
-            // This style is never assigned to a control here. Every bitmap uses imPreserve.
-            GUIBitmapStyle imFill = new GUIBitmapStyle();
-            imFill.HasBorder = false;
-            imFill.SizeToBitmap = true;
-            imFill.PreserveAspectRatio = false;
-
             GUIBitmapStyle imPreserve = new GUIBitmapStyle();
             imPreserve.HasBorder = false;
             imPreserve.SizeToBitmap = false;
@@ -262,11 +256,11 @@ namespace BelraDor.GUI
         /// </summary>
         public Vector2 ConvertToScreenSpace(Vector2 worldPos, T2DSceneCamera activeCam)
         {
-            float screenWidth = (activeCam.SceneMax.X - activeCam.SceneMin.X);
-            float screenHeight = (activeCam.SceneMax.Y - activeCam.SceneMin.Y);
+            float sceneWidth = (activeCam.SceneMax.X - activeCam.SceneMin.X);
+            float sceneHeight = (activeCam.SceneMax.Y - activeCam.SceneMin.Y);
 
-            float scaleX = width / screenWidth;
-            float scaleY = height / screenHeight;
+            float scaleX = width / sceneWidth;
+            float scaleY = height / sceneHeight;
             
             // Example: with SceneMin.X of -50, SceneMax.X of 50 and a width of 1280, the scale is
             // 12.8, so a world X of 0 maps to 50 * 12.8 = 640.

@@ -30,9 +30,9 @@ namespace BelraDor.GUI
     /// </summary>
     public class OptionsScreen : GUIBitmap, IGUIScreen
     {
-        #region Globals x Methods
+        #region Fields and Methods
 
-        #region Construction/Destruction
+        #region Fields
         /// <summary>
         /// Direction codes passed to LeftRightSelector and UpOrDownSelector; the entry constants
         /// below match the currentMenuSel cases in Select and UpOrDownSelector.
@@ -134,8 +134,8 @@ namespace BelraDor.GUI
 
         public void OnOptionsScreenWake(GUIControl mainGUI)
         {
-            // Forces a full collection when the screen wakes, presumably so leftover level garbage
-            // is not collected during menu input.
+            // Forces a full collection when the screen wakes, so leftover level garbage is not
+            // collected during menu input.
             System.GC.Collect();
         }
 
@@ -167,7 +167,7 @@ namespace BelraDor.GUI
             {
                 this.m_MenuBG.Bitmap = GraphicsPath + "MenuBG_trial.png";
             }
-            this.m_MenuBG.Size = new Vector2((float)this.width, (float)this.height);
+            this.m_MenuBG.Size = new Vector2(this.width, this.height);
             this.m_MenuBG.Visible = true;
             // The background sits on layer 16 and the overlays on layer 0, so the overlays are
             // drawn above it as long as a lower layer number draws in front.
@@ -177,25 +177,25 @@ namespace BelraDor.GUI
             this.m_MenuOption.Style = this.mainStyle;
             // Every overlay is full-screen sized, so its artwork must already be positioned within
             // a full-screen image.
-            this.m_MenuOption.Size = new Vector2((float)this.width, (float)this.height);
+            this.m_MenuOption.Size = new Vector2(this.width, this.height);
             this.m_MenuOption.Visible = true;
             this.m_MenuOption.Layer = 0;
             this.m_MenuOption.Folder = this;
             m_PlayerOverview_P1 = new GUIBitmap();
             this.m_PlayerOverview_P1.Style = mainStyle;
-            this.m_PlayerOverview_P1.Size = new Vector2((float)this.width, (float)this.height);
+            this.m_PlayerOverview_P1.Size = new Vector2(this.width, this.height);
             this.m_PlayerOverview_P1.Visible = true;
             this.m_PlayerOverview_P1.Layer = 0;
             this.m_PlayerOverview_P1.Folder = this;
             m_PlayerOverview_P2 = new GUIBitmap();
             this.m_PlayerOverview_P2.Style = mainStyle;
-            this.m_PlayerOverview_P2.Size = new Vector2((float)this.width, (float)this.height);
+            this.m_PlayerOverview_P2.Size = new Vector2(this.width, this.height);
             this.m_PlayerOverview_P2.Visible = true;
             this.m_PlayerOverview_P2.Layer = 0;
             this.m_PlayerOverview_P2.Folder = this;
             m_Player_Select = new GUIBitmap();
             this.m_Player_Select.Style = mainStyle;
-            this.m_Player_Select.Size = new Vector2((float)this.width, (float)this.height);
+            this.m_Player_Select.Size = new Vector2(this.width, this.height);
             this.m_Player_Select.Visible = true;
             this.m_Player_Select.Layer = 0;
             this.m_Player_Select.Folder = this;                        
@@ -285,7 +285,7 @@ namespace BelraDor.GUI
                 {
                     // Start: the pressing pad becomes player one, player two's pad is derived from
                     // the sign-ins, and only then is the level loaded, so the order matters.
-                    case 3:
+                    case START:
                         _saveMenuState();
                         m_MenuBG.Visible = false;
                         _menuSelOff();
@@ -298,7 +298,7 @@ namespace BelraDor.GUI
                         Game.Instance.LoadLevel();
                         break;
                     // Enter player mode with the player-one slot focused.
-                    case 0:
+                    case PLAYERS:
                         _menuSelOff();
                         PlayerSelOff();
                         _playerSel = true;
@@ -309,9 +309,9 @@ namespace BelraDor.GUI
                         SetVisiblePlayerSelection();
                         break;
                     // Controls has no action; it only shows its highlighted artwork.
-                    case 1:
+                    case CONTROLS:
                         break;
-                    case 2:
+                    case OBJECTIVE:
                         Game.Instance.LoadObjectives();
                         break;
                 }                
@@ -516,17 +516,17 @@ namespace BelraDor.GUI
 
                 switch (this.currentMenuSel)
                 {
-                    case 0:
-                        ((GUIControl)this.m_MenuOption).Visible = true;
+                    case PLAYERS:
+                        this.m_MenuOption.Visible = true;
                         m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Players_Highlighted.png";
                         ShowPlayerOverview();
                         break;
-                    case 1:
-                        ((GUIControl)this.m_MenuOption).Visible = true;
+                    case CONTROLS:
+                        this.m_MenuOption.Visible = true;
                         m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Controls_Highlighted.png";
                         break;
-                    case 2:
-                        ((GUIControl)this.m_MenuOption).Visible = true;
+                    case OBJECTIVE:
+                        this.m_MenuOption.Visible = true;
                         if (Game.Instance.isTrial())
                         {
                             m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Objective_Highlighted_trial.png";
@@ -536,8 +536,8 @@ namespace BelraDor.GUI
                             m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Objective_Highlighted.png";
                         }
                         break;
-                    case 3:
-                        ((GUIControl)this.m_MenuOption).Visible = true;
+                    case START:
+                        this.m_MenuOption.Visible = true;
                         m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Start_Highlighted.png";
                         break;
                 }
@@ -565,12 +565,12 @@ namespace BelraDor.GUI
                 }
                 if (this.currentPlayerSel == 0)
                 {
-                    ((GUIControl)this.m_MenuOption).Visible = true;
+                    this.m_MenuOption.Visible = true;
                     m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Players_P1.png";
                 }
                 else if (this.currentPlayerSel == 1)
                 {
-                    ((GUIControl)this.m_MenuOption).Visible = true;
+                    this.m_MenuOption.Visible = true;
                     m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Players_P2.png";
                 }
                 SetVisiblePlayerSelection();
@@ -593,42 +593,42 @@ namespace BelraDor.GUI
             {
                 case 0:
                     this.m_PlayerOverview_P1.Bitmap = "data\\images\\GUI\\Menu2\\Players_P1_RedKnight.png";
-                    ((GUIControl)this.m_PlayerOverview_P1).Visible = true;
+                    this.m_PlayerOverview_P1.Visible = true;
                     break;
                 case 1:
                     this.m_PlayerOverview_P1.Bitmap = "data\\images\\GUI\\Menu2\\Players_P1_RedTrojan.png";
-                    ((GUIControl)this.m_PlayerOverview_P1).Visible = true;
+                    this.m_PlayerOverview_P1.Visible = true;
                     break;
                 case 2:
                     this.m_PlayerOverview_P1.Bitmap = "data\\images\\GUI\\Menu2\\Players_P1_BlueGerman.png";
-                    ((GUIControl)this.m_PlayerOverview_P1).Visible = true;
+                    this.m_PlayerOverview_P1.Visible = true;
                     break;
                 case 3:
                     this.m_PlayerOverview_P1.Bitmap = "data\\images\\GUI\\Menu2\\Players_P1_BlueViking.png";
-                    ((GUIControl)this.m_PlayerOverview_P1).Visible = true;
+                    this.m_PlayerOverview_P1.Visible = true;
                     break;
             }
             switch (this.currentP2Sel)
             {
                 case 0:
                     this.m_PlayerOverview_P2.Bitmap = "data\\images\\GUI\\Menu2\\Players_P2_RedKnight.png";
-                    ((GUIControl)this.m_PlayerOverview_P2).Visible = true;
+                    this.m_PlayerOverview_P2.Visible = true;
                     break;
                 case 1:
                     this.m_PlayerOverview_P2.Bitmap = "data\\images\\GUI\\Menu2\\Players_P2_RedTrojan.png";
-                    ((GUIControl)this.m_PlayerOverview_P2).Visible = true;
+                    this.m_PlayerOverview_P2.Visible = true;
                     break;
                 case 2:
                     this.m_PlayerOverview_P2.Bitmap = "data\\images\\GUI\\Menu2\\Players_P2_BlueGerman.png";
-                    ((GUIControl)this.m_PlayerOverview_P2).Visible = true;
+                    this.m_PlayerOverview_P2.Visible = true;
                     break;
                 case 3:
                     this.m_PlayerOverview_P2.Bitmap = "data\\images\\GUI\\Menu2\\Players_P2_BlueViking.png";
-                    ((GUIControl)this.m_PlayerOverview_P2).Visible = true;
+                    this.m_PlayerOverview_P2.Visible = true;
                     break;
                 case 4:
                     this.m_PlayerOverview_P2.Bitmap = "data\\images\\GUI\\Menu2\\Players_P2_CPU.png";
-                    ((GUIControl)this.m_PlayerOverview_P2).Visible = true;
+                    this.m_PlayerOverview_P2.Visible = true;
                     break;
             }
         }
@@ -657,7 +657,7 @@ namespace BelraDor.GUI
                     {
                         this.m_Player_Select.Bitmap = "data\\images\\GUI\\Menu2\\Players_RedKnight.png";
                     }
-                    ((GUIControl)this.m_Player_Select).Visible = true;
+                    this.m_Player_Select.Visible = true;
                     break;
                 case 1:
                     if (!Game.Instance.isTrial())
@@ -668,7 +668,7 @@ namespace BelraDor.GUI
                     {
                         this.m_Player_Select.Bitmap = "data\\images\\GUI\\Menu2\\Players_RedTrojan_trial.png";
                     }
-                    ((GUIControl)this.m_Player_Select).Visible = true;
+                    this.m_Player_Select.Visible = true;
                     break;
                 case 2:
                     if (!Game.Instance.isTrial())
@@ -679,7 +679,7 @@ namespace BelraDor.GUI
                     {                        
                         this.m_Player_Select.Bitmap = "data\\images\\GUI\\Menu2\\Players_BlueGerman_trial.png";                        
                     }
-                    ((GUIControl)this.m_Player_Select).Visible = true;
+                    this.m_Player_Select.Visible = true;
                     break;
                 case 3:
                     if (!Game.Instance.isTrial())
@@ -690,12 +690,12 @@ namespace BelraDor.GUI
                     {                        
                         this.m_Player_Select.Bitmap = "data\\images\\GUI\\Menu2\\Players_BlueViking_trial.png";
                     }
-                    ((GUIControl)this.m_Player_Select).Visible = true;
+                    this.m_Player_Select.Visible = true;
                     break;
                 case 4:
                     
                     this.m_Player_Select.Bitmap = "data\\images\\GUI\\Menu2\\Players_CPU.png";
-                    ((GUIControl)this.m_Player_Select).Visible = true;
+                    this.m_Player_Select.Visible = true;
                     break;
             }
         }
@@ -769,7 +769,7 @@ namespace BelraDor.GUI
             }
             _menuSelOff();
             PlayerSelOff();
-            this.currentMenuSel = 0;
+            this.currentMenuSel = PLAYERS;
             m_MenuOption.Visible = true;
             m_MenuOption.Bitmap = "data\\images\\GUI\\Menu2\\Players_Highlighted.png";
             ShowPlayerOverview();

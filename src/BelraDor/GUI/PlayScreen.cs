@@ -44,13 +44,13 @@ namespace BelraDor.GUI
             // Assumes gamepad devices are named "gamepad0", "gamepad1" and so on, one for each
             // index below the device count; that count also includes non-gamepad devices such as
             // the keyboard.
-            for (int ict = 0; ict < InputManager.Instance.GetNumDevices(); ict++)
+            for (int i = 0; i < InputManager.Instance.GetNumDevices(); i++)
             {
-                int pLayer1 = InputManager.Instance.FindDevice("gamepad" + ict);
+                int padDevice = InputManager.Instance.FindDevice("gamepad" + i);
  
                 // On every pad, B reloads the level and X returns to the main menu.
-                InputMap.BindCommand(pLayer1, (int)GamepadInputCode.BUTTON_B, null, Game.Instance.ReloadLevel);
-                InputMap.BindCommand(pLayer1, (int)GamepadInputCode.BUTTON_X, null, Game.Instance.MainMenu);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_B, null, Game.Instance.ReloadLevel);
+                InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_X, null, Game.Instance.MainMenu);
             }
 
             //keyboard alternate Controls
@@ -63,9 +63,9 @@ namespace BelraDor.GUI
         //Load the pause menu input for the appropriate gamepad
         public void LoadPauseInputMap(int i_PadID)
         {
-            int pLayer1 = InputManager.Instance.FindDevice("gamepad" + i_PadID);
-            InputMap.BindCommand(pLayer1, (int)GamepadInputCode.BUTTON_B, null, Game.Instance.ReloadLevel);
-            InputMap.BindCommand(pLayer1, (int)GamepadInputCode.BUTTON_X, null, Game.Instance.MainMenu);
+            int padDevice = InputManager.Instance.FindDevice("gamepad" + i_PadID);
+            InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_B, null, Game.Instance.ReloadLevel);
+            InputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_X, null, Game.Instance.MainMenu);
 
             //keyboard alternate Controls
             int keyMapID = InputManager.Instance.FindDevice("keyboard");

@@ -46,14 +46,14 @@ namespace BelraDor.GUI
 
             OnFadeFinished = new OnSplashFinished(OnSplashFinished);
 
-            GUIStyle gs = new GUIStyle();
-            gs.IsOpaque = true;
+            GUIStyle letterBoxStyle = new GUIStyle();
+            letterBoxStyle.IsOpaque = true;
 
-            GUIControl gc = new GUIControl();
-            gc.Style = gs;
+            GUIControl letterBox = new GUIControl();
+            letterBox.Style = letterBoxStyle;
 
             // set letter box
-            GUICanvas.Instance.LetterBoxControl = gc;
+            GUICanvas.Instance.LetterBoxControl = letterBox;
         }
 
         public void OnSplashFinished()
@@ -62,7 +62,7 @@ namespace BelraDor.GUI
             // content.
             Game.Instance.ToggleOverlay(Game.Instance.OptionsScreen,true);
             Game.Instance.OptionsScreen.CheckTrial();
-            GUICanvas.Instance.SetContentControl(Game.Instance.OptionsScreen as GUIControl);
+            GUICanvas.Instance.SetContentControl(Game.Instance.OptionsScreen);
         }
     }
 }

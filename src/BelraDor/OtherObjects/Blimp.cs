@@ -151,11 +151,11 @@ namespace BelraDor.OtherObjects
 
         protected void scrollerEvent()
         {
-            string str = _randomEventMarquee;
+            string eventText = _randomEventMarquee;
 
             // With no event queued the mode descriptor scrolls in a loop; an event takes over
             // until it has scrolled past, then is cleared.
-            if (str == "")
+            if (eventText == "")
             {
                 // Restarts the window at 0 the first time the descriptor resumes after an event,
                 // so it does not continue from the event's offset.
@@ -196,7 +196,7 @@ namespace BelraDor.OtherObjects
                     _startReset = true;
                 }
 
-                if (_strStart < str.Length)
+                if (_strStart < eventText.Length)
                 {
                     _strStart++;
                 }
@@ -212,13 +212,13 @@ namespace BelraDor.OtherObjects
                 // the descriptor resumes.
                 if (_startReset)
                 {
-                    if (_strStart + _strSize < str.Length)
+                    if (_strStart + _strSize < eventText.Length)
                     {
-                        _scrollText.Text = str.Substring(_strStart, _strSize);
+                        _scrollText.Text = eventText.Substring(_strStart, _strSize);
                     }
                     else
                     {
-                        _scrollText.Text = str.Substring(_strStart);
+                        _scrollText.Text = eventText.Substring(_strStart);
                     }
                 }
             }

@@ -36,7 +36,7 @@ namespace BelraDor.OtherObjects
         {
             base._onEnter(ourObject, theirObject, info);
 
-            MBBasePlayer player = theirObject.Components.FindComponent<MBBasePlayer>() as MBBasePlayer;
+            MBBasePlayer player = theirObject.Components.FindComponent<MBBasePlayer>();
           
             if (player == null || !player.HoldingFlag)
                 return;
@@ -53,10 +53,10 @@ namespace BelraDor.OtherObjects
                 // If several flags are mounted, the last one found is the one exploded.
                 for (int i = 0; i < mounted.Count; i++)
                 {
-                    FlagObject fo = mounted[i].Components.FindComponent<FlagObject>();
-                    if (fo != null)
+                    FlagObject flag = mounted[i].Components.FindComponent<FlagObject>();
+                    if (flag != null)
                     {
-                        flagHeld = fo;
+                        flagHeld = flag;
                     }
                 }
 

@@ -21,7 +21,7 @@ namespace BelraDor.Platforms
             if (!actor.Actor.TestObjectType(PlatformerData.PlayerObjectType))
                 return;
 
-            PlatformMoveComponent moveComponent = _platform.Components.FindComponent<PlatformMoveComponent>() as PlatformMoveComponent;
+            PlatformMoveComponent moveComponent = _platform.Components.FindComponent<PlatformMoveComponent>();
 
             if (moveComponent == null)
                 return;

@@ -116,14 +116,14 @@ namespace BelraDor.Player
                     _horizontalStop();
                 }
 
-                bool bDroppedThroughled = false;
+                bool downHeld = false;
                 // A dead zone of ±0.25 ignores small vertical values. Pressing down together with
                 // a jump is treated as a drop-through.
                 if (m_AIMoveY < -0.25)
                 {
                     _vertThreshold = m_AIMoveY;
                     _moveDown();
-                    bDroppedThroughled = true;
+                    downHeld = true;
 
                 }
                 else if (m_AIMoveY > 0.25)
@@ -148,7 +148,7 @@ namespace BelraDor.Player
                         {
                             _jump();
 
-                            if (bDroppedThroughled)
+                            if (downHeld)
                             {
                                 _jumpDown();
                             }

@@ -35,7 +35,7 @@ namespace BelraDor.Player
          */
         public static void SetAttributes(MBBasePlayer curPlayer)
         {
-            curPlayer.PlayerType = 0;
+            curPlayer.PlayerType = (int)ClassType._BASE;
             
             //Instance Attribute(s)
             curPlayer.Actor.Size = new Vector2(50, 25);

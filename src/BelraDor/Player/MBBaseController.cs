@@ -646,21 +646,21 @@ namespace BelraDor.Player
         // the gui/game state or anything else.
         _bPaused = true;
 
-        int deviceMap = InputManager.Instance.FindDevice("gamepad" + _myPadID);
+        int padDevice = InputManager.Instance.FindDevice("gamepad" + _myPadID);
 
         // While paused, these two buttons on the disconnected pad's device map to restart and to
         // the main menu. They are rebound to move buttons 0 and 2 when unpaused.
-        inputMap.BindCommand(deviceMap, 1024, null, new InputMap.BreakDelegate(this._restartGame));
-        inputMap.BindCommand(deviceMap, 2048, null, new InputMap.BreakDelegate(this._returnMenu));
+        inputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_A, null, new InputMap.BreakDelegate(this._restartGame));
+        inputMap.BindCommand(padDevice, (int)GamepadInputCode.BUTTON_B, null, new InputMap.BreakDelegate(this._returnMenu));
         
         InputManager.Instance.PushInputMap(inputMap.CloneInputMap());
       }
       else
       {
         _bPaused = false;
-        int deviceMap = InputManager.Instance.FindDevice("gamepad" + _myPadID);
-        inputMap.BindMove(deviceMap, 1024, MoveMapTypes.Button, 0);
-        inputMap.BindMove(deviceMap, 2048, MoveMapTypes.Button, 2);
+        int padDevice = InputManager.Instance.FindDevice("gamepad" + _myPadID);
+        inputMap.BindMove(padDevice, (int)GamepadInputCode.BUTTON_A, MoveMapTypes.Button, 0);
+        inputMap.BindMove(padDevice, (int)GamepadInputCode.BUTTON_B, MoveMapTypes.Button, 2);
         
         InputManager.Instance.PushInputMap(inputMap.CloneInputMap());
       }
@@ -746,7 +746,7 @@ namespace BelraDor.Player
       foreach (MBBasePlayer curPlayer in Movers)
       {
         // Gliding
-        if (curPlayer.PlayerType == 2 && !curPlayer.ShieldInFront)
+        if (curPlayer.PlayerType == MBConfig.ConfigGame.classDefender && !curPlayer.ShieldInFront)
         {
           curPlayer.Glide(value);
         }

@@ -1,4 +1,3 @@
-#region U
 #region Using Directives
 
 using System;
@@ -30,7 +29,6 @@ using GameplayLogic;
 using Packages;
 
 
-#endregion
 #endregion
 
 namespace BelraDor.Player
@@ -845,17 +843,15 @@ namespace BelraDor.Player
         public virtual void CheckGrabPlayer() //This acts as both a KickPlayer and a Throw
         {
 
-            List<TorqueObject> PlayerList;
-            PlayerList = Game.Instance.Players;
-            foreach (MBBaseController _playerController in PlayerList)
+            foreach (MBBaseController _playerController in Game.Instance.Players)
             {
-                foreach (MBBasePlayer _curPlayer in _playerController.Movers)
+                foreach (MBBasePlayer otherPlayer in _playerController.Movers)
                 {
       
-                    float theDistance = Vector2.Distance(_curPlayer._actor.Position, _actor.Position);
-                    if (theDistance <= _grabRange && _curPlayer != this)
+                    float theDistance = Vector2.Distance(otherPlayer._actor.Position, _actor.Position);
+                    if (theDistance <= _grabRange && otherPlayer != this)
                     {
-                        GrabPlayer(_curPlayer.Actor);
+                        GrabPlayer(otherPlayer.Actor);
                     } 
                 }
             }
@@ -889,36 +885,32 @@ namespace BelraDor.Player
         public virtual void KickPlayer()
         {
 
-            List<TorqueObject> PlayerList;
-            PlayerList = Game.Instance.Players;
-            List<BasePickup> PickupList;
-            PickupList = Game.Instance.PickupObjects;
-            foreach (MBBaseController _playerController in PlayerList)
+            foreach (MBBaseController _playerController in Game.Instance.Players)
             {
                 if (_playerController.MovementLock)
                     continue;
 
-                foreach (MBBasePlayer _curPlayer in _playerController.Movers)
+                foreach (MBBasePlayer otherPlayer in _playerController.Movers)
                 {
-                    if (_curPlayer == this._curPlayer)
+                    if (otherPlayer == this._curPlayer)
                         continue;
 
-                    // position = us minus them. A negative X means the target is to our right, so
+                    // direction = us minus them. A negative X means the target is to our right, so
                     // ThrowPlayer(false) sends it right.
-                    float theDistance = Vector2.Distance(this._curPlayer._actor.Position, _curPlayer._actor.Position);
+                    float theDistance = Vector2.Distance(this._curPlayer._actor.Position, otherPlayer._actor.Position);
                     if (theDistance <= _attackRange)
                     {
-                        Vector2 position;
-                        position = this._curPlayer._actor.Position - _curPlayer._actor.Position;
-                        position.Normalize();
-                        if (position.X < 0)
-                            _curPlayer.ThrowPlayer(false);
+                        Vector2 direction;
+                        direction = this._curPlayer._actor.Position - otherPlayer._actor.Position;
+                        direction.Normalize();
+                        if (direction.X < 0)
+                            otherPlayer.ThrowPlayer(false);
                         else
-                            _curPlayer.ThrowPlayer(true);
+                            otherPlayer.ThrowPlayer(true);
                     }
                 }
             }
-            foreach (BasePickup _curInstance in PickupList)
+            foreach (BasePickup _curInstance in Game.Instance.PickupObjects)
             {
 
                 if (_curInstance.IsExploding || _curInstance.SceneObject.IsMounted)
@@ -927,10 +919,10 @@ namespace BelraDor.Player
                 float theDistance = Vector2.Distance(this._curPlayer._actor.Position, _curInstance.Actor.Position);
                 if (theDistance <= _attackRange)
                 {
-                    Vector2 position;
-                    position = this._curPlayer._actor.Position - _curInstance.Actor.Position;
-                    position.Normalize();
-                    if (position.X < 0)
+                    Vector2 direction;
+                    direction = this._curPlayer._actor.Position - _curInstance.Actor.Position;
+                    direction.Normalize();
+                    if (direction.X < 0)
                         _curInstance.ThrowBomb(false);
                     else
                         _curInstance.ThrowBomb(true);
@@ -950,9 +942,9 @@ namespace BelraDor.Player
             _actor.GetMountedObjects("*", MountedList);
             for (int i = 0; i < MountedList.Count; i++)
             {
-                MBBasePlayer hold = MountedList[i].Components.FindComponent<MBBasePlayer>();
-                if(hold!=null)
-                    hold.ThrowPlayer(this);
+                MBBasePlayer heldPlayer = MountedList[i].Components.FindComponent<MBBasePlayer>();
+                if(heldPlayer!=null)
+                    heldPlayer.ThrowPlayer(this);
             }
 
             this._holdingPlayer = false;
@@ -1018,11 +1010,11 @@ namespace BelraDor.Player
             _onGround = false;
             _thrown = true;
 
-            float thrownSpeed = 0.0f;
+            float throwDirection = 0.0f;
             if (isObjectRight)
-                thrownSpeed = -1.0f;
+                throwDirection = -1.0f;
             else
-                thrownSpeed = 1.0f;
+                throwDirection = 1.0f;
 
             // While movement is locked, for example mid-damage, a kick sets only the airborne and
             // thrown flags and gives no velocity or damage animation.
@@ -1030,9 +1022,9 @@ namespace BelraDor.Player
             {
                 _actor.Physics.VelocityY = -2000.0f;
                 _moveSpeed = Vector2.Zero;
-                _actor.Physics.VelocityX = 1000.0f * thrownSpeed;
+                _actor.Physics.VelocityX = 1000.0f * throwDirection;
                 _inheritedVelocity = Vector2.Zero;
-                _inheritedVelocity.X += (10000.0f * thrownSpeed);
+                _inheritedVelocity.X += (10000.0f * throwDirection);
                 _inheritedVelocity.Y += 10000.0f;
                 FSM.Instance.SetState(this._animationManager, "damage");
             }
@@ -1051,20 +1043,20 @@ namespace BelraDor.Player
             if (HoldingObject)
                 DropObject();
 
-            float thrownSpeed = 0.0f;
+            float throwDirection = 0.0f;
             if (isObjectRight)
-                thrownSpeed = -1.0f;
+                throwDirection = -1.0f;
             else
-                thrownSpeed = 1.0f;
+                throwDirection = 1.0f;
             
             if (!_myController.MovementLock)
             {
                 // Upward launch scales with damage: 3 damage gives VelocityY -15.
                 _actor.Physics.VelocityY = -5.0f * i_Damage;
                 _moveSpeed = Vector2.Zero;
-                _actor.Physics.VelocityX = 10.0f * thrownSpeed;
+                _actor.Physics.VelocityX = 10.0f * throwDirection;
                 _inheritedVelocity = Vector2.Zero;
-                _inheritedVelocity.X += (1000.0f * thrownSpeed);
+                _inheritedVelocity.X += (1000.0f * throwDirection);
                 _inheritedVelocity.Y += 1000.0f;
                 _onGround = false;
                 TakeDamage(i_Damage, _actor);
@@ -1108,7 +1100,7 @@ namespace BelraDor.Player
 
             // Health is saved before the hit so that _die receives the amount actually lost. For
             // example, 3 health hit for 5 clamps to 0 and reports 3.
-            float damageDone = _health;
+            float healthBeforeHit = _health;
 
             // Apply damage
             _health -= i_Damage;
@@ -1119,7 +1111,7 @@ namespace BelraDor.Player
             // kill this actor?
             if (_health == 0.0f)
             {
-                _die(damageDone - _health, _actor);
+                _die(healthBeforeHit - _health, _actor);
             }
             // Any accepted hit knocks the player off a ladder and into the damage animation, even
             // one that kills. DamageState then routes to "die".
@@ -1127,7 +1119,7 @@ namespace BelraDor.Player
             FSM.Instance.SetState(_animationManager, "damage");
   
         }
-        #region Respawn and DieState
+        #region Respawn
 
         public virtual void Respawn()
         {
@@ -1135,7 +1127,7 @@ namespace BelraDor.Player
         }
 
         #endregion
-        #region Self-Exploding
+        #region Shield and Explosions
 
         /// <summary>
         /// Switches the shield between front and overhead. Overhead enables the head platform that
@@ -1297,12 +1289,12 @@ namespace BelraDor.Player
             _actor.GetMountedObjects("*", MountedList);
             for (int i = 0; i < MountedList.Count; i++)
             {
-                PickupObject DropObject = MountedList[i].Components.FindComponent<PickupObject>();
-                if (DropObject == null)
+                PickupObject pickup = MountedList[i].Components.FindComponent<PickupObject>();
+                if (pickup == null)
                     continue;
 
-                DropObject.ResolveDrop(this);
-                DropObject.SceneObject.Visible = true;
+                pickup.ResolveDrop(this);
+                pickup.SceneObject.Visible = true;
             }
             _holdingObject = false;
             
@@ -1323,11 +1315,11 @@ namespace BelraDor.Player
             _actor.GetMountedObjects("*", MountedList);
             for (int i = 0; i < MountedList.Count; i++)
             {
-                WeaponPickup DropObject = MountedList[i].Components.FindComponent<WeaponPickup>();
-                if (DropObject == null)
+                WeaponPickup weapon = MountedList[i].Components.FindComponent<WeaponPickup>();
+                if (weapon == null)
                     continue;
 
-                DropObject.ResolveDrop(this);
+                weapon.ResolveDrop(this);
             }
 
             CanDoWeaponSwap = false;
@@ -1372,13 +1364,13 @@ namespace BelraDor.Player
                 if (theirObject.TestObjectType(PlatformerData.PlayerObjectType))
                 {
                     this._bPlayerCollide = true;
-                    MBBasePlayer _CollidingPlayer = theirObject.Components.FindComponent<MBBasePlayer>();
-                    if (_CollidingPlayer.TeamColor == _teamColor)
+                    MBBasePlayer otherPlayer = theirObject.Components.FindComponent<MBBasePlayer>();
+                    if (otherPlayer.TeamColor == _teamColor)
                         _bCollideTeam = true;
                     else
                         _bCollideTeam = false;
 
-                    this._CollidingPlayer = _CollidingPlayer;
+                    this._CollidingPlayer = otherPlayer;
                         
                 }
                 else
@@ -1499,16 +1491,16 @@ namespace BelraDor.Player
         {
             base.CopyTo(obj);
 
-            MBBasePlayer actor = (MBBasePlayer)obj;
+            MBBasePlayer copy = (MBBasePlayer)obj;
 
             // HitAnimationList is copied by reference, so the copy shares the same list.
-            actor.AttackAnim = AttackAnim;
-            actor.ClashAnim = ClashAnim;
-            actor.GetUpAnim = GetUpAnim;
-            actor.DamageAnim = DamageAnim;
-            actor.SpawnAnim = SpawnAnim;
-            actor.GlideAnim = GlideAnim;
-            actor.HitAnimationList = HitAnimationList;
+            copy.AttackAnim = AttackAnim;
+            copy.ClashAnim = ClashAnim;
+            copy.GetUpAnim = GetUpAnim;
+            copy.DamageAnim = DamageAnim;
+            copy.SpawnAnim = SpawnAnim;
+            copy.GlideAnim = GlideAnim;
+            copy.HitAnimationList = HitAnimationList;
         }
 
         /// <summary>
@@ -1627,16 +1619,16 @@ namespace BelraDor.Player
         /// </summary>
         protected virtual bool _pushedBack(T2DSceneObject theirObject, Vector2 theirPosition, float theirStrength, float verticalForce, bool nonDirectional)
         {
-            Vector2 position;
-            position = _actor.Position - theirObject.Position;
-            position.Normalize();
+            Vector2 direction;
+            direction = _actor.Position - theirObject.Position;
+            direction.Normalize();
 
             MBBasePlayer theirPlayer = theirObject.Components.FindComponent<MBBasePlayer>();
 
             //Go a certain direction
-            if (!nonDirectional && position.X < 0 && theirObject.FlipX == false)
+            if (!nonDirectional && direction.X < 0 && theirObject.FlipX == false)
                 return false;
-            else if (!nonDirectional && position.X > 0 && theirObject.FlipX == true)
+            else if (!nonDirectional && direction.X > 0 && theirObject.FlipX == true)
                 return false;
             //Defender Bots need to know when they are being hit front and center. Ouch!
             else if (!nonDirectional && this._playerType == ConfigGame.classDefender)
@@ -1657,8 +1649,8 @@ namespace BelraDor.Player
             if (nonDirectional)
             {
                 if (theirPosition.X > _actor.Position.X)
-                    position.X = -1.0f;
-                else position.X = 1.0f;
+                    direction.X = -1.0f;
+                else direction.X = 1.0f;
             }
 
             // While movement is locked, for example already in the damage state, no new launch
@@ -1673,7 +1665,7 @@ namespace BelraDor.Player
             if (HoldingPlayer)
                 DropPlayer();
             if (!_myController.MovementLock)
-                _inheritedVelocity = new Vector2(position.X * (100.0f / verticalForce + theirStrength));
+                _inheritedVelocity = new Vector2(direction.X * (100.0f / verticalForce + theirStrength));
             _onGround = false;
 
             FSM.Instance.SetState(_animationManager, "damage");
@@ -1811,21 +1803,21 @@ namespace BelraDor.Player
                         // The reaper's direction compares the direct distance to the respawn point
                         // with the distance across the arena's wrap-around edges, and takes the
                         // shorter way. The Red and Blue branches are identical.
-                        float Difference = this.SceneObject.Position.X - _respawnPosition.X;
-                        if (Difference > 0)
+                        float offsetFromSpawn = this.SceneObject.Position.X - _respawnPosition.X;
+                        if (offsetFromSpawn > 0)
                         {
-                            float diff1 = Math.Abs(Difference);
+                            float directDistance = Math.Abs(offsetFromSpawn);
 
                             // For a death to the right of spawn, the wrap-around route is spawn to
                             // ArenaStart plus ArenaEnd to the death point. For example, spawn 0,
                             // death 350, start -400 and end 400 give a direct distance of 350
                             // against a wrap distance of 400 + 50 = 450, so the reaper moves with
                             // direction -1.
-                            float diff2 = Math.Abs(ArenaPlatform.Arena.ArenaStart - _respawnPosition.X);
-                            float diff3 = Math.Abs(this.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
-                            float totalDif = diff2 + diff3;
+                            float spawnToEdge = Math.Abs(ArenaPlatform.Arena.ArenaStart - _respawnPosition.X);
+                            float deathToEdge = Math.Abs(this.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
+                            float wrapDistance = spawnToEdge + deathToEdge;
 
-                            if (diff1 < totalDif)
+                            if (directDistance < wrapDistance)
                                 reaperMove.SetDirection(-1);
                             else
                                 reaperMove.SetDirection(1);
@@ -1833,14 +1825,14 @@ namespace BelraDor.Player
                         }
                         else
                         {
-                            float diff1 = Math.Abs(Difference);
+                            float directDistance = Math.Abs(offsetFromSpawn);
 
-                            float diff2 = Math.Abs(ArenaPlatform.Arena.ArenaEnd - _respawnPosition.X);
-                            float diff3 = Math.Abs(this.SceneObject.Position.X  - ArenaPlatform.Arena.ArenaStart);
+                            float spawnToEdge = Math.Abs(ArenaPlatform.Arena.ArenaEnd - _respawnPosition.X);
+                            float deathToEdge = Math.Abs(this.SceneObject.Position.X  - ArenaPlatform.Arena.ArenaStart);
 
-                            float totalDif = diff2 + diff3;
+                            float wrapDistance = spawnToEdge + deathToEdge;
 
-                            if (totalDif < diff1)
+                            if (wrapDistance < directDistance)
                                 reaperMove.SetDirection(-1);
                             else
                                 reaperMove.SetDirection(1);
@@ -1848,30 +1840,30 @@ namespace BelraDor.Player
                     }
                     else if (this.TeamColor == "Blue")
                     {
-                        float Difference = this.SceneObject.Position.X - _respawnPosition.X;
-                        if (Difference > 0)
+                        float offsetFromSpawn = this.SceneObject.Position.X - _respawnPosition.X;
+                        if (offsetFromSpawn > 0)
                         {
-                            float diff1 = Math.Abs(Difference);
+                            float directDistance = Math.Abs(offsetFromSpawn);
 
-                            float diff2 = Math.Abs(ArenaPlatform.Arena.ArenaStart - _respawnPosition.X);
-                            float diff3 = Math.Abs(this.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
-                            float totalDif = diff2 + diff3;
+                            float spawnToEdge = Math.Abs(ArenaPlatform.Arena.ArenaStart - _respawnPosition.X);
+                            float deathToEdge = Math.Abs(this.SceneObject.Position.X - ArenaPlatform.Arena.ArenaEnd);
+                            float wrapDistance = spawnToEdge + deathToEdge;
 
-                            if (diff1 < totalDif)
+                            if (directDistance < wrapDistance)
                                 reaperMove.SetDirection(-1);
                             else
                                 reaperMove.SetDirection(1);
                         }
                         else
                         {
-                            float diff1 = Math.Abs(Difference);
+                            float directDistance = Math.Abs(offsetFromSpawn);
 
-                            float diff2 = Math.Abs(ArenaPlatform.Arena.ArenaEnd - _respawnPosition.X);
-                            float diff3 = Math.Abs(this.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
+                            float spawnToEdge = Math.Abs(ArenaPlatform.Arena.ArenaEnd - _respawnPosition.X);
+                            float deathToEdge = Math.Abs(this.SceneObject.Position.X - ArenaPlatform.Arena.ArenaStart);
 
-                            float totalDif = diff2 + diff3;
+                            float wrapDistance = spawnToEdge + deathToEdge;
 
-                            if (totalDif < diff1)
+                            if (wrapDistance < directDistance)
                                 reaperMove.SetDirection(-1);
                             else
                                 reaperMove.SetDirection(1);
@@ -2099,19 +2091,17 @@ namespace BelraDor.Player
         /// </summary>
         protected virtual void _castAttack()
         {
-            List<TorqueObject> PlayerList;
-            PlayerList = Game.Instance.Players;
-            foreach (MBBaseController _playerController in PlayerList)
+            foreach (MBBaseController _playerController in Game.Instance.Players)
             {
-                foreach (MBBasePlayer _curPlayer in _playerController.Movers)
+                foreach (MBBasePlayer otherPlayer in _playerController.Movers)
                 {
-                    if (_curPlayer.TeamColor == this._teamColor)
+                    if (otherPlayer.TeamColor == this._teamColor)
                         continue;
 
-                    float theDistance = Vector2.Distance(this._curPlayer._actor.Position, _curPlayer._actor.Position);
+                    float theDistance = Vector2.Distance(this._curPlayer._actor.Position, otherPlayer._actor.Position);
                     if (theDistance <= _attackRange)
                     {
-                        _attackPlayer(this._curPlayer, _curPlayer);
+                        _attackPlayer(this._curPlayer, otherPlayer);
                     }
                 }
             }
@@ -3291,7 +3281,7 @@ namespace BelraDor.Player
             } // SpecialMoveState
 
 
-            #region TwinBladeReaper States
+            #region Clash and Transform States
 
             public class AttackClashState : AnimationState
             {

@@ -39,7 +39,7 @@ namespace BelraDor.Player
     public static void SetAttributes(MBBasePlayer curPlayer)
     {
       // PlayerType 2 is the value the controller tests before allowing a glide on the jump button.
-      curPlayer.PlayerType = 2;
+      curPlayer.PlayerType = (int)ClassType._DEFENDER;
       curPlayer.Actor.Size =
         new Vector2(50f, 25f);
 

@@ -39,7 +39,6 @@ namespace BelraDor.Player
                 { return; }
 
                 // Check Player Combo?
-                float health = playerHit.Health;
                 if (playerHit.CanAttack)
                 {
                     // Equal combo counts while both can attack make a clash: neither takes damage
@@ -64,9 +63,7 @@ namespace BelraDor.Player
                         // example, final frame 10 with current frame 6 gives 4.
                         playerHit.DamageTime = (ourPlayer.AnimatedSprite.FinalFrame - ourPlayer.AnimatedSprite.CurrentFrame);
                         // The push uses the attacker's strength, with half of it rounded up as the
-                        // second force; for example, strength 5 gives Math.Ceiling(2.5) = 3. If
-                        // Strength is an integer type, the division truncates before Ceiling does
-                        // anything.
+                        // second force; for example, strength 5 gives Math.Ceiling(2.5) = 3.
                         playerHit.PushedBack(ourPlayer.Actor, ourPlayer.Actor.Position, ourPlayer.Strength, (float)Math.Ceiling(ourPlayer.Strength / 2), false);
                         ourPlayer.IsAttacking = false;
 
@@ -110,8 +107,8 @@ namespace BelraDor.Player
             // player can do a special and isn't already holding someone.
             switch (ourPlayer.PlayerType)
             {
-                case 1:
-                    //1 Reaper - We don't want vampire - well maybe we do, just not with the graps - so there's a choice
+                case (int)ClassType._HEAVY:
+                    //Heavy - We don't want vampire - well maybe we do, just not with the graps - so there's a choice
                     if (ourPlayer.CanDoSpecial)
                     {
                         if (!ourPlayer.HoldingPlayer)

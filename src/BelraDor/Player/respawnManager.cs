@@ -13,7 +13,7 @@ namespace BelraDor.Player
     /// </summary>
     class respawnManager
     {
-        #region observation
+        #region Singleton
         private static respawnManager _respawnManager;
         #endregion
         #region Locations
@@ -43,38 +43,30 @@ namespace BelraDor.Player
         #region Bomb Respawn
         public Vector2 getNextBombSpawnPoint()
         {
-            Vector2 pos = Vector2.Zero;
             // Random.Next(0) returns 0, so the pick is safe before the empty check; an empty list
             // gives Vector2.Zero.
             this.next = this._random.Next(_bombPositions.Count);
             if (this._bombPositions.Count == 0)
-                return pos;
-            pos = _bombPositions[next].Position;
-            return pos;
+                return Vector2.Zero;
+            return _bombPositions[next].Position;
         }
         #endregion
         #region Player Respawn
         public Vector2 getNextRedplayerRespawnPosition()
         {
-            Vector2 pos = new Vector2(0,0);
             // Unlike bomb spawns, no empty check: an empty list throws on the index.
             next = _random.Next(_redPlayer.Count);
-            pos = _redPlayer[next].Position; 
-            return pos;
+            return _redPlayer[next].Position;
         }
         public Vector2 getNextblueplayerRespawnPosition()
         {
-            Vector2 pos = new Vector2(0,0);
             next = _random.Next(_bluePlayer.Count);
-            pos = _bluePlayer[next].Position; 
-            return pos;
+            return _bluePlayer[next].Position;
         }
         public Vector2 getNextNeutralplayerRespawnPosition()
         {
-            Vector2 pos = new Vector2(0,0);
             next = _random.Next(_neutralPlayer.Count);
-            pos = _neutralPlayer[next].Position; 
-            return pos;
+            return _neutralPlayer[next].Position;
         }
         #endregion
     }
